@@ -1,0 +1,688 @@
+using System;
+using System.Data;
+using System.Configuration;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using System.Data.SqlClient;
+using DevExpress.Web.ASPxEditors;
+using DevExpress.Web.ASPxGridView;
+using DevExpress.Web.ASPxTreeList;
+
+public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
+{
+    String data;
+    int pageindex;
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        // When there is no user id, only the SignOff client script is registered. The rest of
+        // Page_Load still runs.
+        if (HttpContext.Current.Session["userid"] == null)
+        {
+            Page.ClientScript.RegisterStartupScript(GetType(), "SighOff", "<script>SignOff();</script>");
+        }
+        if (!IsPostBack)
+        {
+            Page.ClientScript.RegisterStartupScript(GetType(), "JScript", "<script language='javascript'>Page_Load();</script>");
+            date();
+        }
+        ddldate.Focus();
+        // Registered scripts do not persist between requests, so the CallServer wrapper is
+        // registered on every load, postbacks included.
+        String callbackRef = Page.ClientScript.GetCallbackEventReference(this, "arg", "ReceiveServerData", "context");
+        String callbackScript = "function CallServer(arg, context){ " + callbackRef + ";}";
+        Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "CallServer", callbackScript, true);
+    }
+    /// <summary>
+    /// This is the zero-based index of the shown record, kept in ViewState so it survives
+    /// postbacks. It is 0 when unset. The stored value must fit in 16 bits, or Convert.ToInt16
+    /// throws.
+    /// </summary>
+    public int CurrentPage
+    {
+        get
+        {
+            if (this.ViewState["CurrentPage"] == null)
+            {
+                return 0;
+            }
+            else
+            {
+                return Convert.ToInt16(this.ViewState["CurrentPage"].ToString());
+            }
+        }
+        set
+        {
+            this.ViewState["CurrentPage"] = value;
+        }
+    }
+    /// <summary>
+    /// This is the index of the last record, which is the record count minus one. It is -1 when the
+    /// list is empty and 0 when unset.
+    /// </summary>
+    public int LastPage
+    {
+        get
+        {
+            if (this.ViewState["LastPage"] == null)
+            {
+                return 0;
+            }
+            else
+            {
+                return Convert.ToInt16(this.ViewState["LastPage"].ToString());
+            }
+        }
+        set
+        {
+            this.ViewState["LastPage"] = value;
+        }
+    }
+
+    #region onclick event for the Page
+    void ICallbackEventHandler.RaiseCallbackEvent(String eventArgument)
+    {
+        string valueToCheck = eventArgument.ToString();
+
+
+        String s = valueToCheck;
+        string[] CallParameters, var_Parameters;
+
+        string finalvariable;
+        string finalvariable2;
+
+        // The callback argument has the form "kind~item,item,..." and each item is "id;text". It
+        // must contain a '~', or reading index 1 throws. For example, "Product~12;Gold,15;Silver"
+        // gives finalvariable "12,15".
+        CallParameters = s.Split('~');
+        var_Parameters = CallParameters[1].Split(',');
+
+        finalvariable = "";
+        finalvariable2 = "";
+        for (int i = 0; i < var_Parameters.Length; i++)
+        {
+            // For kinds other than Clients and Expiry, only the part before ';' is kept, unquoted.
+            if (CallParameters[0] != "Clients" && CallParameters[0] != "Expiry")
+            {
+
+                string[] Single_Parameters = var_Parameters[i].Split(';');
+                if (finalvariable == "")
+                {
+                    finalvariable = Single_Parameters[0];
+                    finalvariable2 = Single_Parameters[0] + ";" + Single_Parameters[1];
+                }
+                else
+                {
+                    finalvariable = finalvariable + "," + Single_Parameters[0];
+                    finalvariable2 = finalvariable2 + ',' + Single_Parameters[0] + ';' + Single_Parameters[1];
+                }
+            }
+            else
+            {
+                // For Clients and Expiry, the id is the part before '-' inside the part before
+                // ';', wrapped in single quotes. For example, "Clients~C01-x;A,C02-y;B" gives
+                // "'C01','C02'".
+                string[] Single_Paramters1 = var_Parameters[i].Split(';');
+                string[] Single_Parameters = Single_Paramters1[0].Split('-');
+                if (finalvariable == "")
+                {
+                    if (CallParameters[0] == "MAILEMPLOYEE")
+                    {
+                        finalvariable = Single_Parameters[0];
+                    }
+                    else
+                    {
+                        finalvariable = "'" + Single_Parameters[0] + "'";
+                        finalvariable2 = "'" + Single_Parameters[0] + "';" + Single_Paramters1[1];
+                    }
+
+                }
+                else
+                {
+                    if (CallParameters[0] == "MAILEMPLOYEE")
+                    {
+                        finalvariable = finalvariable + "," + Single_Parameters[0];
+
+                    }
+                    else
+                    {
+                        finalvariable = finalvariable + ",'" + Single_Parameters[0] + "'";
+                        finalvariable2 = finalvariable2 + ",'" + Single_Parameters[0] + "';" + Single_Paramters1[1];
+
+                    }
+                }
+            }
+        }
+
+        // The reply repeats the kind in front of the list, so it shows which selection it answers.
+        // An unrecognised kind leaves data unset, and GetCallbackResult then returns null.
+        if (CallParameters[0] == "Clients")
+        {
+            data = "Clients~" + finalvariable;
+
+        }
+        if (CallParameters[0] == "Expiry")
+        {
+            data = "Expiry~" + finalvariable;
+
+        }
+        if (CallParameters[0] == "Product")
+        {
+            data = "Product~" + finalvariable;
+        }
+        if (CallParameters[0] == "Group")
+        {
+            data = "Group~" + finalvariable;
+        }
+        if (CallParameters[0] == "Branch")
+        {
+            data = "Branch~" + finalvariable;
+        }
+        if (CallParameters[0] == "MAILEMPLOYEE")
+        {
+            data = "MAILEMPLOYEE~" + finalvariable;
+        }
+    }
+    #endregion
+
+    /// <summary>
+    /// ASP.NET calls RaiseCallbackEvent and then this method on the same page instance, so the data
+    /// field carries the result from one to the other.
+    /// </summary>
+    String System.Web.UI.ICallbackEventHandler.GetCallbackResult()
+    {
+        return data;
+    }
+    #region Date
+    private void date()
+    {
+
+        dtfor.EditFormatString = oconverter.GetDateFormat("Date");
+        dtfrom.EditFormatString = oconverter.GetDateFormat("Date");
+        dtExpiry.EditFormatString = oconverter.GetDateFormat("Date");
+        dtto.EditFormatString = oconverter.GetDateFormat("Date");
+        DataTable tmpdt = new DataTable();
+        // Reads the two latest distinct equity_effectuntil dates in the current year whose month
+        // is not after the current month.
+        tmpdt = oDBEngine.GetDataTable("master_equity", " DISTINCT top 2 equity_effectuntil", "  month(equity_effectuntil)<=month(getdate()) and year(equity_effectuntil)=year(getdate())", " equity_effectuntil desc");
+        if (tmpdt.Rows.Count == 2)
+        {
+            // Rebuilding from year, month and day drops the time part. The range then starts the
+            // day after the older date and ends on the newer one. For example, if the latest dates
+            // are the 14th and the 28th, the range is the 15th to the 28th.
+            dtfrom.Value = Convert.ToDateTime(new DateTime(Convert.ToDateTime(tmpdt.Rows[1][0].ToString()).Year, Convert.ToDateTime(tmpdt.Rows[1][0].ToString()).Month, Convert.ToDateTime(tmpdt.Rows[1][0].ToString()).Day).AddDays((double)1).ToString());
+            dtto.Value = Convert.ToDateTime(tmpdt.Rows[0][0].ToString()); 
+        }
+        else
+        {
+            // With fewer than two rows, both ends fall back to the date returned by
+            // oDBEngine.GetDate().
+            dtfrom.Value = Convert.ToDateTime(oDBEngine.GetDate().ToString());
+            dtto.Value = Convert.ToDateTime(oDBEngine.GetDate().ToString()); 
+        }
+      
+        string[] datetimeformat;
+        datetimeformat = oDBEngine.GetDate().GetDateTimeFormats();
+        // Which string sits at index 2 depends on the current culture. It is parsed back into a
+        // DateTime with the same culture.
+        dtfor.Value = Convert.ToDateTime(datetimeformat[2]);
+        dtExpiry.Value = dtfor.Value;
+    }
+    #endregion
+    #region Button
+    protected void btnhide_Click(object sender, EventArgs e)
+    {
+        // Group types are loaded only when grouping by group (value "1") and no group has been
+        // picked yet.
+        if (ddlGroup.SelectedItem.Value.ToString() == "1" && HiddenField_Group.Value.ToString().Trim() == "")
+        {
+            BindGroup();
+        }
+    }
+    private void fn_segment()
+    {
+        DataTable dt = new DataTable();
+        string companyId = Session["LastCompany"].ToString().Trim().Replace("'", "''");
+        // Segments 3, 6, 8 and 13 read the company's CDX exchange ids, and all other segments read
+        // COMM. Each id is appended to ViewState["segment"]. For example, user segment 5 with ids
+        // 12 and 14 gives "5,12,14".
+        if (HttpContext.Current.Session["ExchangeSegmentID"].ToString().Trim() == "3" || HttpContext.Current.Session["ExchangeSegmentID"].ToString().Trim() == "6" || HttpContext.Current.Session["ExchangeSegmentID"].ToString().Trim() == "8" || HttpContext.Current.Session["ExchangeSegmentID"].ToString().Trim() == "13")
+            dt = oDBEngine.GetDataTable("tbl_master_companyexchange", "EXCH_INTERNALID", "isnull(exch_segmentid,'XXX') in ('CDX') and exch_segmentid is not null and exch_compid='" + companyId + "'", null);
+        else
+            dt = oDBEngine.GetDataTable("tbl_master_companyexchange", "EXCH_INTERNALID", "isnull(exch_segmentid,'XXX') in ('COMM') and exch_segmentid is not null and exch_compid='" + companyId + "'", null);
+
+        if (dt.Rows.Count > 0)
+        {
+            for (int j = 0; j < dt.Rows.Count; j++)
+            {
+                ViewState["segment"] += "," + dt.Rows[j][0].ToString();
+            }
+        }
+
+    }
+    public void BindGroup()
+    {
+        ddlgrouptype.Items.Clear();
+        DataTable dt = oDBEngine.GetDataTable("tbl_master_groupmaster", "distinct gpm_Type", null);
+        if (dt.Rows.Count > 0)
+        {
+            ddlgrouptype.DataSource = dt;
+            ddlgrouptype.DataTextField = "gpm_Type";
+            ddlgrouptype.DataValueField = "gpm_Type";
+            ddlgrouptype.DataBind();
+            // The "Select GroupType" entry with value "0" is at index 0 whether or not any types
+            // were found.
+            ddlgrouptype.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Select GroupType", "0"));
+            dt.Dispose();
+        }
+        else
+        {
+            ddlgrouptype.Items.Insert(0, new System.Web.UI.WebControls.ListItem("Select GroupType", "0"));
+        }
+    }
+    protected void btnshow_Click(object sender, EventArgs e)
+    {
+        procedure();
+
+
+    }
+    /// <summary>
+    /// "YES" rebuilds the page from the dataset saved in ViewState. "NO" calls NORECORD(1) and
+    /// "SEECTION" calls NORECORD(2). The value must be spelled exactly as the callers pass it.
+    /// </summary>
+    private void htmlbind(string result)
+    {
+        if (result == "YES")
+        {
+            ds =(DataSet)ViewState["dataset"];
+            if (ds.Tables[0].Rows.Count > 0)
+            {
+                // A view of "0" means branch/group and client. Any other value means asset and
+                // contract. A report type of "0" is the paged detail, and any other value is a
+                // summary.
+                if (ddlrptview.SelectedItem.Value.ToString() == "0")
+                {
+                    // The outer dropdown must be bound first, because the detail filter reads
+                    // cmbgroup.SelectedItem.
+                    ddlbandforgroup();
+                    if (ddlrpttype.SelectedItem.Value.ToString().Trim() == "0")
+                    {
+                        CurrentPage = 0;
+                        ddlbandforClient();
+                    }
+                    else
+                    {
+                        htmltable_rpttypeclientwise_summary();
+                    }
+                }
+                else
+                {
+                    ddlbandforasset();
+                    if (ddlrpttype.SelectedItem.Value.ToString().Trim() == "0")
+                    {
+                        CurrentPage = 0;
+                        ddlbandforScrip();
+                    }
+                    else
+                    {
+                        htmltable_rpttypescripwise_summary();
+                    }
+                }
+
+            }
+
+        }
+        if (result == "NO")
+        {
+            ScriptManager.RegisterStartupScript(this, GetType(), "NORECORD3", "NORECORD(1);", true);
+            Page.ClientScript.RegisterStartupScript(GetType(), "JScript567", "<script language='javascript'>Page_Load();</script>");
+
+        }
+        if (result == "SEECTION")
+        {
+            ScriptManager.RegisterStartupScript(this, GetType(), "NORECORD3", "NORECORD(2);", true);            
+        }
+       
+
+    }
+    /// <summary>
+    /// Builds an instrument filter for the procedure. FUT matches Commodity_Identifier 'FUT%', and
+    /// C or P match options whose ticker series starts with that letter. For example, FUT plus C
+    /// gives "(Commodity_Identifier LIKE 'FUT%' or (Commodity_Identifier LIKE 'OPT%' AND
+    /// Commodity_tickerSeries LIKE 'C%') )".
+    /// </summary>
+    private void procedure()
+    {
+        string Islcm = "UnChk";
+        string segment_check = null;
+        // Resetting to the user's segment on every run stops ids appended by fn_segment from
+        // piling up across postbacks.
+        this.ViewState["segment"] = Convert.ToInt32(Session["usersegid"].ToString());
+      
+        foreach (System.Web.UI.WebControls.ListItem listItem in chkinstrutype.Items)
+        {
+            if (listItem.Selected)
+            {
+                if (listItem.Value == "FUT")
+                {
+                    if (segment_check == null)
+                    {
+                        segment_check = "(Commodity_Identifier LIKE  '" + listItem.Value + "%'";
+                    }
+                    else
+                    {
+                        segment_check += " or Commodity_Identifier LIKE '" + listItem.Value + "%'";
+                    }
+                }
+                
+                else if (listItem.Value == "C" || listItem.Value == "P")
+                {
+                    if (segment_check == null)
+                    {
+                        segment_check = "((Commodity_Identifier LIKE 'OPT%' AND Commodity_tickerSeries LIKE  '" + listItem.Value + "%')";
+                    }
+                    else
+                    {
+                        segment_check += " or (Commodity_Identifier LIKE 'OPT%' AND Commodity_tickerSeries LIKE  '" + listItem.Value + "%')";
+                    }
+                }
+                else
+                {
+                    // Any other checked instrument switches the procedure to across-exchange mode
+                    // and adds the company's exchange ids to the segment list.
+                    Islcm = "Chk";
+                    fn_segment();                   
+                }
+            }
+        }
+        // When no FUT, C or P item is checked, the filter stays null. No query is run, and the
+        // selection message is shown instead.
+        if (segment_check != null)
+        {
+            // This closes the parenthesis opened by the first fragment.
+            segment_check += " )";
+            using (SqlConnection Derivative_con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
+            {
+                SqlCommand Derivative_cmd = new SqlCommand();
+                Derivative_cmd.Connection = Derivative_con;
+                Derivative_cmd.CommandText = "[PerformanceReportCommCurrency]";
+                Derivative_cmd.CommandType = System.Data.CommandType.StoredProcedure;
+                Derivative_cmd.Parameters.AddWithValue("@companyid",Session["LastCompany"].ToString());
+                Derivative_cmd.Parameters.AddWithValue("@segment", this.ViewState["segment"].ToString());
+                // In date mode "0", @fromdate is "NA" and @todate packs two dates as
+                // "yyyy-MM-dd~yyyy-MM-dd", the for-date first and the expiry date second.
+                if (ddldate.SelectedItem.Value.ToString() == "0")
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@fromdate", "NA");
+                    Derivative_cmd.Parameters.AddWithValue("@todate", Convert.ToDateTime(dtfor.Value.ToString()).ToString("yyyy-MM-dd") + '~' + Convert.ToDateTime(dtExpiry.Value.ToString()).ToString("yyyy-MM-dd"));
+                }
+                else
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@fromdate", dtfrom.Value);
+                    Derivative_cmd.Parameters.AddWithValue("@todate", dtto.Value);
+                }
+               
+                if (rdbClientALL.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@clients", "All");
+                else
+                    Derivative_cmd.Parameters.AddWithValue("@clients", HiddenField_Client.Value);
+
+                if (rdbunderlyingall.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@Seriesid", "ALL");
+                else
+                    Derivative_cmd.Parameters.AddWithValue("@Seriesid", HiddenField_Product.Value);
+
+                if (rdbExpiryAll.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@Expiry", "ALL");
+                else
+                    Derivative_cmd.Parameters.AddWithValue("@Expiry", HiddenField_Expiry.Value);
+
+                if (ddlGroup.SelectedItem.Value.ToString() == "0")
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@grptype", "BRANCH");
+                    if (rdbranchAll.Checked)
+                        Derivative_cmd.Parameters.AddWithValue("@GrpId", "ALL");
+                    else
+                        Derivative_cmd.Parameters.AddWithValue("@GrpId", HiddenField_Branch.Value.ToString().Trim());
+                }
+                else
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@grptype", ddlgrouptype.SelectedItem.Text.ToString().Trim());
+                    if (rdddlgrouptypeAll.Checked)
+                        Derivative_cmd.Parameters.AddWithValue("@GrpId", "ALL");
+
+                    else
+                        Derivative_cmd.Parameters.AddWithValue("@GrpId", HiddenField_Group.Value.ToString().Trim());
+                }
+
+                Derivative_cmd.Parameters.AddWithValue("@BranchHierchy", Session["userbranchHierarchy"].ToString().Trim());
+                Derivative_cmd.Parameters.AddWithValue("@mtmcalbasis", ddlmtmcalbasis.SelectedItem.Value.ToString().Trim());
+                Derivative_cmd.Parameters.AddWithValue("@rpttype", ddlrpttype.SelectedItem.Value.ToString().Trim());
+                Derivative_cmd.Parameters.AddWithValue("@instrutype", segment_check);
+                if (rbPrint.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@PRINTCHK", "PRINT");
+                else Derivative_cmd.Parameters.AddWithValue("@PRINTCHK", "SHOW");
+                if (ChkDISTRIBUTION.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@CHKDISTRIBUTION", "CHK");
+                else Derivative_cmd.Parameters.AddWithValue("@CHKDISTRIBUTION", "UNCHK");
+                if (ChkBFQty.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@ignorebfqty", "CHK");
+                else Derivative_cmd.Parameters.AddWithValue("@ignorebfqty", "UNCHK");
+
+                if (chkopen.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@chkopen", "CHK");
+                else Derivative_cmd.Parameters.AddWithValue("@chkopen", "UNCHK");
+
+                if (chkopenbfpositive.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@chkopenbfpositive", "CHK");
+                else Derivative_cmd.Parameters.AddWithValue("@chkopenbfpositive", "UNCHK");
+
+                if (chkclosepricezero.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@chkclosepricezero", "true");
+                else Derivative_cmd.Parameters.AddWithValue("@chkclosepricezero", "false");
+
+                // @chknetclients is added only when one of these three radios is checked.
+                if (rdbnetclientboth.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@chknetclients", "BOTH");
+                if (rdbnetclientrecivabel.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@chknetclients", "RECEIVE");
+                if (rdbnetclientpayabel.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@chknetclients", "PAYBLE");
+
+                if (rdbTerminalAll.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@chkterminal", "ALL");
+                else Derivative_cmd.Parameters.AddWithValue("@chkterminal", txtTerminal_hidden.Text.ToString().Trim());
+
+                if (ChkBFPositionValue.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@valuebfposition", "CHK");
+                else Derivative_cmd.Parameters.AddWithValue("@valuebfposition", "UNCHK");
+
+                if (chknetpremium.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@ChkPremium", "CHK");
+                else Derivative_cmd.Parameters.AddWithValue("@ChkPremium", "UNCHK");
+
+                if (ChkMarketValue.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@ChkMarketValue", "CHK");
+                else Derivative_cmd.Parameters.AddWithValue("@ChkMarketValue", "UNCHK");
+                Derivative_cmd.Parameters.AddWithValue("@rptview", ddlrptview.SelectedItem.Value.ToString().Trim());
+                Derivative_cmd.Parameters.AddWithValue("@AcrossExchange", Islcm.ToString().Trim());
+                if (ChkConsolidatedExchange.Checked)
+                    Derivative_cmd.Parameters.AddWithValue("@ConsolidateExchSegment", "CHK");
+                else Derivative_cmd.Parameters.AddWithValue("@ConsolidateExchSegment", "UNCHK");
+                Derivative_cmd.Parameters.AddWithValue("@CalculateCharges", chkCharge.Checked ? "Y" : "N");
+                Derivative_cmd.Parameters.AddWithValue("@CalculateInterest", chkInterest.Checked ? "Y" : "N");
+
+                Derivative_cmd.Parameters.AddWithValue("@ActiveCurrency", Session["ActiveCurrency"].ToString().Split('~')[0]);
+                Derivative_cmd.Parameters.AddWithValue("@TradeCurrency", Session["TradeCurrency"].ToString().Split('~')[0]);
+
+                if (ChkActiveCurrency.Checked)
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@ChkActiveCurrency", "CHK");
+                }
+                else
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@ChkActiveCurrency", "UNCHK");
+                }
+
+                if (chkChargeBrkUp.Checked)
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@ChkChargeBrkUp", "CHK");
+                }
+                else
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@ChkChargeBrkUp", "UNCHK");
+                }
+
+                if (chkDoNotShowAssetWiseTot.Checked)
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@DoNotShowAssetWiseTot", "CHK");
+                }
+                else
+                {
+                    Derivative_cmd.Parameters.AddWithValue("@DoNotShowAssetWiseTot", "UNCHK");
+                }
+
+                SqlDataAdapter Derivative_sqldap = new SqlDataAdapter();
+                Derivative_sqldap.SelectCommand = Derivative_cmd;
+                // A timeout of 0 lets the command run without a time limit.
+                Derivative_cmd.CommandTimeout = 0;
+                // Clearing the dataset first makes table 0 the new result rather than a table left
+                // over from the previous run.
+                ds.Reset();
+                Derivative_sqldap.Fill(ds);
+                Derivative_sqldap.Dispose();
+               
+                // The result is kept in ViewState so that dropdown changes and paging can rebind
+                // without querying again.
+                ViewState["dataset"] = ds;
+                if (ds.Tables[0].Rows.Count == 0)
+                {
+                    htmlbind("NO");
+                }
+                else
+                {
+                    // In print mode, rows that were found are not rendered on screen.
+                    if (rbScreen.Checked)
+                        htmlbind("YES");
+                }
+            }
+
+        }
+        else
+        {
+            htmlbind("SEECTION");
+        }
+
+    }
+    #endregion
+    #region Bind DropDown Report Type Group wise
+    private void ddlbandforgroup()
+    {
+        ds = (DataSet)ViewState["dataset"];
+        DataView dview = new DataView(ds.Tables[0]);
+        // Takes distinct GRPID/GRPNAME pairs from the result for the outer dropdown.
+        dtgroupcontactid = dview.ToTable(true, new string[2] { "GRPID", "GRPNAME" });
+        if (dtgroupcontactid.Rows.Count > 0)
+        {
+            cmbgroup.DataSource = dtgroupcontactid;
+            cmbgroup.DataValueField = "GRPID";
+            cmbgroup.DataTextField = "GRPNAME";
+            cmbgroup.DataBind();
+        }
+    }
+    private void ddlbandforasset()
+    {
+        ds = (DataSet)ViewState["dataset"];
+        DataView dview = new DataView(ds.Tables[0]);
+        dtgroupcontactid = dview.ToTable(true, new string[2] { "MASTERPRODUCTID", "ASSETNAME" });
+        if (dtgroupcontactid.Rows.Count > 0)
+        {
+            cmbgroup.DataSource = dtgroupcontactid;
+            cmbgroup.DataValueField = "MASTERPRODUCTID";
+            cmbgroup.DataTextField = "ASSETNAME";
+            cmbgroup.DataBind();
+        }
+    }
+    #endregion
+    #region Bind DropDown Client
+    private void ddlbandforClient()
+    {
+        ds =(DataSet)ViewState["dataset"];
+        DataView tmpview = new DataView();
+        tmpview = ds.Tables[0].DefaultView;
+        // Quotes are doubled so the id stays a valid RowFilter string literal. The filter is set
+        // on the table's DefaultView, which other code reading that view will also see.
+        tmpview.RowFilter = "GRPID='" + cmbgroup.SelectedItem.Value.Replace("'", "''") + "'";
+        DataTable ClintDtbl = new DataTable();
+        ClintDtbl = tmpview.ToTable();
+        DataView dview = new DataView(ClintDtbl);
+        // Takes distinct clients within the chosen group, in first-seen order. CurrentPage indexes
+        // this order.
+        Distinctclient = dview.ToTable(true, new string[2] { "CUSTOMERID", "CLIENTNAME" });
+        if (Distinctclient.Rows.Count > 0)
+        {
+            cmbclient.DataSource = Distinctclient;
+            cmbclient.DataValueField = "CUSTOMERID";
+            cmbclient.DataTextField = "CLIENTNAME";
+            cmbclient.DataBind();
+        }
+        ViewState["clients"] = Distinctclient;
+        // With no clients, LastPage becomes -1 and the record counter is not updated.
+        LastPage = Distinctclient.Rows.Count - 1;
+        CurrentPage = 0;
+        bind_Details();
+    }
+    #endregion
+    #region Bind DropDown Contract
+    private void ddlbandforScrip()
+    {
+        ds =(DataSet)ViewState["dataset"];
+        DataView tmpview = new DataView();
+        tmpview = ds.Tables[0].DefaultView;
+        tmpview.RowFilter = "MASTERPRODUCTID='" + cmbgroup.SelectedItem.Value.Replace("'", "''") + "'";
+        DataTable ClintDtbl = new DataTable();
+        ClintDtbl = tmpview.ToTable();
+        DataView dview = new DataView(ClintDtbl);
+        // Takes distinct contracts within the chosen asset. These are kept under the same
+        // "clients" key and paged the same way as clients.
+        Distinctclient = dview.ToTable(true, new string[2] { "PRODUCTID", "SCRIPNAME" });
+        if (Distinctclient.Rows.Count > 0)
+        {
+            cmbclient.DataSource = Distinctclient;
+            cmbclient.DataValueField = "PRODUCTID";
+            cmbclient.DataTextField = "SCRIPNAME";
+            cmbclient.DataBind();
+        }
+        ViewState["clients"] = Distinctclient;
+        LastPage = Distinctclient.Rows.Count - 1;
+        CurrentPage = 0;
+        bind_Details();
+    }
+    #endregion
+    #region Bind Details
+    private void bind_Details()
+    {
+        Distinctclient = (DataTable)ViewState["clients"];
+        // CurrentPage doubles as the dropdown index, so it must stay between 0 and LastPage.
+        cmbclient.SelectedIndex = CurrentPage;
+        if (LastPage > -1)
+        {
+            // For example, CurrentPage 0 with 7 rows shows "1 of 7 Record."
+            listRecord.Text = (CurrentPage + 1) + " of " + Distinctclient.Rows.Count.ToString() + " Record.";
+        }
+        if (ddlrptview.SelectedItem.Value.ToString().Trim() == "0")
+        {
+            htmltable_rpttypecleintwise_detail();
+        }
+        else
+        {
+            htmltable_rpttypescripwise_detail();
+        }
+        ScriptManager.RegisterStartupScript(this, GetType(), "Display", "Display();", true);             
+        ShowHidePreviousNext_of_Clients();
+    }
+    #endregion
+}
