@@ -7,11 +7,8 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using BusinessLogicLayer;
-using DevExpress.Web.ASPxClasses;
 using DevExpress.Web.ASPxEditors;
-using EntityLayer.CommonELS;
 using System.Web.Services;
-using DataAccessLayer;
 
 public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
 { 

@@ -8,10 +8,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
-using DevExpress.Web.ASPxTreeList;
-using DevExpress.Web.ASPxGridView;
 using BusinessLogicLayer;
-using DevExpress.Web.Data;
 
 public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Page, ICallbackEventHandler
 {

@@ -8,14 +8,18 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
+using System.Text;
 using DevExpress.Web.ASPxEditors;
-using DevExpress.Web.ASPxGridView;
-using DevExpress.Web.ASPxTreeList;
 
 public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
 {
     String data;
     int pageindex;
+    DataSet ds = new DataSet();
+    DataTable Distinctclient = new DataTable();
+    DataTable dtgroupcontactid = new DataTable();
+    BusinessLogicLayer.Converter oconverter = new BusinessLogicLayer.Converter();
+    BusinessLogicLayer.DBEngine oDBEngine = new BusinessLogicLayer.DBEngine(ConfigurationManager.AppSettings["DBConnectionDefault"]);
     protected void Page_Load(object sender, EventArgs e)
     {
         // When there is no user id, only the SignOff client script is registered. The rest of
@@ -683,6 +687,354 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         }
         ScriptManager.RegisterStartupScript(this, GetType(), "Display", "Display();", true);             
         ShowHidePreviousNext_of_Clients();
+    }
+    #endregion
+    #region Paging
+    private void ShowHidePreviousNext_of_Clients()
+    {
+        // With at most one record there is nothing to page through.
+        btnPrevious.Visible = LastPage > 0;
+        btnNext.Visible = LastPage > 0;
+        btnPrevious.Enabled = CurrentPage > 0;
+        btnNext.Enabled = CurrentPage < LastPage;
+    }
+    protected void btnPrevious_Click(object sender, EventArgs e)
+    {
+        if (CurrentPage > 0)
+            CurrentPage = CurrentPage - 1;
+        bind_Details();
+    }
+    protected void btnNext_Click(object sender, EventArgs e)
+    {
+        if (CurrentPage < LastPage)
+            CurrentPage = CurrentPage + 1;
+        bind_Details();
+    }
+    protected void cmbclient_SelectedIndexChanged(object sender, EventArgs e)
+    {
+        CurrentPage = cmbclient.SelectedIndex;
+        bind_Details();
+    }
+    protected void cmbgroup_SelectedIndexChanged(object sender, EventArgs e)
+    {
+        if (ddlrpttype.SelectedItem.Value.ToString().Trim() == "0")
+        {
+            if (ddlrptview.SelectedItem.Value.ToString() == "0")
+                ddlbandforClient();
+            else
+                ddlbandforScrip();
+        }
+        else
+        {
+            if (ddlrptview.SelectedItem.Value.ToString() == "0")
+                htmltable_rpttypeclientwise_summary();
+            else
+                htmltable_rpttypescripwise_summary();
+        }
+    }
+    #endregion
+    #region Screen Report
+    /// <summary>
+    /// The dataset column behind each report column. Total rows read the same column with the
+    /// MASTERPRODUCTID_, CUSTOMERID_ or GROUP_ prefix; a column the dataset does not carry stays
+    /// empty, as in the export builders.
+    /// </summary>
+    static readonly string[,] FigureColumns = {
+        { "B/F", "BFQTY" }, { "B/F Avg", "Avg_BF" }, { "Buy", "BUYQTY" }, { "Buy Value", "BUYVALUE" }, { "Buy Avg", "Avg_BuyAvg" },
+        { "Sell", "SELLQTY" }, { "Sell Value", "SELLVALUE" }, { "Sell Avg", "Avg_SellAvg" }, { "Booked P/L", "BOOKEDPL" },
+        { "Premium", "Premium" }, { "C/F", "CFQTY" }, { "Res.Avg", "AVGCOSTRESEDUAL" }, { "Res.Avrg", "AVGCOSTRESEDUAL" },
+        { "Instr.Close", "CLOSEPRICEINSTRU" }, { "Asset.Close", "CLOSEPRICEASSET" },
+        { "MTM (Instr.Close)", "MTMINSTRUCLOSE" }, { "MTM (Asset.Close)", "MTMASSETCLOSE" },
+        { "Total P/L (Instr.Close)", "TOTALPLINSTRUCLOSE" }, { "Total P/L (Asset.Close)", "TOTALPLASSETCLOSE" },
+        { "CloseValue", "EXPOSURE" }, { "TrunOver", "TRUNOVER" } };
+    /// <summary>
+    /// The close bases ddlmtmcalbasis shows: "1" instrument close, "2" asset close, any other
+    /// value both.
+    /// </summary>
+    private string[] mtmbases()
+    {
+        if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "1")
+            return new string[] { "Instr." };
+        if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "2")
+            return new string[] { "Asset." };
+        return new string[] { "Instr.", "Asset." };
+    }
+    /// <summary>
+    /// Adds the named string columns, skipping nulls. A name with {0} is added once for each close
+    /// basis shown.
+    /// </summary>
+    private void addcolumns(DataTable table, params string[] names)
+    {
+        foreach (string name in names)
+            if (name != null)
+                foreach (string basis in (name.Contains("{0}") ? mtmbases() : new string[] { "" }))
+                    table.Columns.Add(string.Format(name, basis), typeof(string));
+    }
+    private decimal htmlfigure(DataRow source, string column)
+    {
+        if (!source.Table.Columns.Contains(column) || source[column] == System.DBNull.Value)
+            return 0;
+        return Convert.ToDecimal(source[column].ToString());
+    }
+    /// <summary>
+    /// Writes the figures of source, read with the prefix, into the report columns of row.
+    /// Averages are written as plain decimals, the rest through formatmoneyinUs.
+    /// </summary>
+    private void htmlfigures(DataRow row, DataRow source, string prefix)
+    {
+        for (int i = 0; i < FigureColumns.GetLength(0); i++)
+        {
+            string column = prefix + FigureColumns[i, 1];
+            if (row.Table.Columns.Contains(FigureColumns[i, 0]) && source.Table.Columns.Contains(column) && source[column] != System.DBNull.Value)
+            {
+                if (FigureColumns[i, 1].StartsWith("Avg") || FigureColumns[i, 1] == "AVGCOSTRESEDUAL")
+                    row[FigureColumns[i, 0]] = Convert.ToDecimal(source[column].ToString());
+                else
+                    row[FigureColumns[i, 0]] = oconverter.formatmoneyinUs(Convert.ToDecimal(source[column].ToString()));
+            }
+        }
+    }
+    private void htmltotal(DataTable table, string label, DataRow source, string prefix)
+    {
+        DataRow row = table.NewRow();
+        row[0] = label;
+        htmlfigures(row, source, prefix);
+        table.Rows.Add(row);
+    }
+    /// <summary>
+    /// A heading row: the name, and "Test" in the second column, as the export builders mark them.
+    /// </summary>
+    private void htmlheading(DataTable table, string name)
+    {
+        DataRow row = table.NewRow();
+        row[0] = name;
+        row[1] = "Test";
+        table.Rows.Add(row);
+    }
+    /// <summary>
+    /// A charge, interest or net row: the amount in each Total P/L column shown.
+    /// </summary>
+    private void htmlamount(DataTable table, string label, object amount)
+    {
+        DataRow row = table.NewRow();
+        row[0] = label;
+        if (amount != System.DBNull.Value)
+            foreach (string basis in mtmbases())
+                row["Total P/L (" + basis + "Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(amount.ToString()));
+        table.Rows.Add(row);
+    }
+    private DataRow[] htmlrows(string column, string value)
+    {
+        ds = (DataSet)ViewState["dataset"];
+        return ds.Tables[0].Select(column + "='" + value.Replace("'", "''") + "'");
+    }
+    /// <summary>
+    /// Writes a report table as HTML: the non-empty header lines, a row of column names, the rows
+    /// and the non-empty footer lines. A heading row is written as its first cell only.
+    /// </summary>
+    private string htmltable(DataTable table, DataTable header, DataTable footer)
+    {
+        StringBuilder html = new StringBuilder("<table border=\"1\">");
+        if (header != null)
+            foreach (DataRow line in header.Rows)
+                if (line[0].ToString() != "")
+                    html.Append("<tr><td colspan=\"" + table.Columns.Count + "\">" + HttpUtility.HtmlEncode(line[0].ToString()) + "</td></tr>");
+        html.Append("<tr>");
+        foreach (DataColumn column in table.Columns)
+            html.Append("<th>" + HttpUtility.HtmlEncode(column.ColumnName) + "</th>");
+        html.Append("</tr>");
+        foreach (DataRow row in table.Rows)
+        {
+            html.Append("<tr>");
+            if (row[1].ToString() == "Test")
+                html.Append("<td colspan=\"" + table.Columns.Count + "\">" + HttpUtility.HtmlEncode(row[0].ToString()) + "</td>");
+            else
+                foreach (object cell in row.ItemArray)
+                    html.Append("<td>" + HttpUtility.HtmlEncode(cell.ToString()) + "</td>");
+            html.Append("</tr>");
+        }
+        if (footer != null)
+            foreach (DataRow line in footer.Rows)
+                if (line[0].ToString() != "")
+                    html.Append("<tr><td colspan=\"" + table.Columns.Count + "\">" + HttpUtility.HtmlEncode(line[0].ToString()) + "</td></tr>");
+        return html.Append("</table>").ToString();
+    }
+    /// <summary>
+    /// The client chosen in cmbclient, as export_rpttypeclientwise_detail writes one client.
+    /// </summary>
+    private void htmltable_rpttypecleintwise_detail()
+    {
+        bool bf = (ddldate.SelectedItem.Value.ToString() == "1") && !(ChkBFQty.Checked);
+        DataTable table = new DataTable();
+        addcolumns(table, "Asset", "Instr. Type", "Expiry", "Strike", bf ? "B/F" : null, bf ? "B/F Avg" : null, "Buy", "Buy Value", "Buy Avg", "Sell", "Sell Value", "Sell Avg", "Booked P/L", chknetpremium.Checked ? "Premium" : null, "C/F", "Res.Avg", "{0}Close", "MTM ({0}Close)", "Total P/L ({0}Close)", "CloseValue", "TrunOver");
+        htmlheading(table, "Client Name:" + cmbclient.SelectedItem.Text.ToString().Trim());
+        DataRow[] rows = htmlrows("CUSTOMERID", cmbclient.SelectedItem.Value);
+        string masterasset = null;
+        for (int i = 0; i < rows.Length; i++)
+        {
+            if (masterasset != null && masterasset != rows[i]["MASTERPRODUCTID"].ToString() && !(chkDoNotShowAssetWiseTot.Checked))
+                htmltotal(table, "Asset Total", rows[i - 1], "MASTERPRODUCTID_");
+            DataRow row = table.NewRow();
+            if (masterasset != rows[i]["MASTERPRODUCTID"].ToString())
+                row["Asset"] = rows[i]["TICKERSYMBOL"].ToString();
+            masterasset = rows[i]["MASTERPRODUCTID"].ToString();
+            row["Instr. Type"] = rows[i]["SERIES"].ToString();
+            row["Expiry"] = rows[i]["EXPIRY"].ToString();
+            row["Strike"] = rows[i]["STRIKEPRICE"].ToString();
+            htmlfigures(row, rows[i], "");
+            table.Rows.Add(row);
+        }
+        DataRow last = rows[rows.Length - 1];
+        if (!(chkDoNotShowAssetWiseTot.Checked))
+            htmltotal(table, "Asset Total", last, "MASTERPRODUCTID_");
+        htmltotal(table, "Client Total", last, "CUSTOMERID_");
+        if (chkChargeBrkUp.Checked)
+        {
+            if (ChkMarketValue.Checked)
+                htmlamount(table, "Brokerage", last["Brokerage"]);
+            htmlamount(table, "CTT", last["CTT"]);
+            htmlamount(table, "Stamp Duty", last["Stamp"]);
+            htmlamount(table, "SEBI Fee", last["Sebi"]);
+            htmlamount(table, "Transaction Charges", last["TrnCharges"]);
+            htmlamount(table, "Clearing. Charges", last["ClrngCharges"]);
+            htmlamount(table, "GST", last["GST"]);
+        }
+        htmlamount(table, ChkMarketValue.Checked ? "Total Charges [Including Brokerage]" : "Total Charges [Excluding Brokerage]", chkCharge.Checked ? last["Charge"] : System.DBNull.Value);
+        htmlamount(table, "Interest", chkInterest.Checked ? last["Interest"] : System.DBNull.Value);
+        // Client Net is the client's Total P/L less the interest and charges shown.
+        decimal deduction = (chkInterest.Checked ? htmlfigure(last, "Interest") : 0) + (chkCharge.Checked ? htmlfigure(last, "Charge") : 0);
+        DataRow net = table.NewRow();
+        net[0] = "Client Net";
+        foreach (string basis in mtmbases())
+            net["Total P/L (" + basis + "Close)"] = oconverter.formatmoneyinUs(htmlfigure(last, basis == "Instr." ? "CUSTOMERID_TOTALPLINSTRUCLOSE" : "CUSTOMERID_TOTALPLASSETCLOSE") - deduction);
+        table.Rows.Add(net);
+        DataRow margin = table.NewRow();
+        margin[0] = "App. Margin";
+        if (chkInterest.Checked && last["AppMargin"] != System.DBNull.Value)
+            margin["Instr. Type"] = oconverter.formatmoneyinUs(Convert.ToDecimal(last["AppMargin"].ToString()));
+        table.Rows.Add(margin);
+        DivReport.InnerHtml = htmltable(table, null, null);
+    }
+    /// <summary>
+    /// The scrip columns of export_rpttypescripwise_detail.
+    /// </summary>
+    private DataTable htmlscripcolumns()
+    {
+        bool bf = (ddldate.SelectedItem.Value.ToString() == "1") && !(ChkBFQty.Checked);
+        DataTable table = new DataTable();
+        addcolumns(table, "Scrip Name", "UCC", bf ? "B/F" : null, "Buy", "Sell", "Booked P/L", chknetpremium.Checked ? "Premium" : null, "C/F", "Res.Avrg", "{0}Avrg", "{0}Close", "MTM ({0}Close)", "Total P/L ({0}Close)", "CloseValue");
+        return table;
+    }
+    /// <summary>
+    /// The contract chosen in cmbclient, as export_rpttypescripwise_detail writes one contract,
+    /// then the total of the asset chosen in cmbgroup.
+    /// </summary>
+    private void htmltable_rpttypescripwise_detail()
+    {
+        DataTable table = htmlscripcolumns();
+        htmlheading(table, "Scrip Name:" + cmbclient.SelectedItem.Text.ToString().Trim());
+        DataRow[] rows = htmlrows("PRODUCTID", cmbclient.SelectedItem.Value);
+        foreach (DataRow source in rows)
+        {
+            DataRow row = table.NewRow();
+            row[0] = source["CLIENTNAME"].ToString();
+            row[1] = source["UCC"].ToString();
+            htmlfigures(row, source, "");
+            table.Rows.Add(row);
+        }
+        table.Rows.Add(table.NewRow());
+        htmltotal(table, "Scrip Total", rows[rows.Length - 1], "MASTERPRODUCTID_");
+        htmltotal(table, "Asset Total :", htmlrows("MASTERPRODUCTID", cmbgroup.SelectedItem.Value)[0], "GROUP_");
+        DivReport.InnerHtml = htmltable(table, null, null);
+    }
+    /// <summary>
+    /// The asset chosen in cmbgroup: one row per contract with its scrip totals, then the asset
+    /// total.
+    /// </summary>
+    private void htmltable_rpttypescripwise_summary()
+    {
+        DataTable table = htmlscripcolumns();
+        htmlheading(table, "Asset Name:" + cmbgroup.SelectedItem.Text.ToString().Trim());
+        DataRow[] rows = htmlrows("MASTERPRODUCTID", cmbgroup.SelectedItem.Value);
+        foreach (DataRow source in rows)
+        {
+            DataRow row = table.NewRow();
+            row[0] = source["SCRIPNAME"].ToString();
+            htmlfigures(row, source, "MASTERPRODUCTID_");
+            table.Rows.Add(row);
+        }
+        htmltotal(table, "Asset Total :", rows[0], "GROUP_");
+        DivReport.InnerHtml = htmltable(table, null, null);
+        ScriptManager.RegisterStartupScript(this, GetType(), "Display", "Display();", true);
+    }
+    /// <summary>
+    /// The group chosen in cmbgroup, as export_rpttypeclientwise_summary writes one group.
+    /// </summary>
+    private void htmltable_rpttypeclientwise_summary()
+    {
+        string[] bases = mtmbases();
+        DataTable table = new DataTable();
+        addcolumns(table, "Client Name", "UCC", "Booked P/L", chknetpremium.Checked ? "Premium" : null, "MTM ({0}Close)", "Total P/L ({0}Close)", chkCharge.Checked ? "Charge" : null, chkInterest.Checked ? "Interest" : null, (chkInterest.Checked || chkCharge.Checked) ? "ClientNet({0}Close)" : null, "CloseValue", "AppMargin");
+        htmlheading(table, ddlGroup.SelectedItem.Text.ToString().Trim() + " Name:" + cmbgroup.SelectedItem.Text.ToString().Trim());
+        DataRow[] rows = htmlrows("GRPID", cmbgroup.SelectedItem.Value);
+        decimal[] groupnet = new decimal[bases.Length];
+        foreach (DataRow source in rows)
+        {
+            DataRow row = table.NewRow();
+            row["Client Name"] = source["CLIENTNAME"].ToString().Trim();
+            row["UCC"] = source["UCC"].ToString().Trim();
+            htmlfigures(row, source, "CUSTOMERID_");
+            if (chkCharge.Checked && source["Charge"] != System.DBNull.Value)
+                row["Charge"] = oconverter.formatmoneyinUs(Convert.ToDecimal(source["Charge"].ToString()));
+            if (chkInterest.Checked && source["Interest"] != System.DBNull.Value)
+                row["Interest"] = oconverter.formatmoneyinUs(Convert.ToDecimal(source["Interest"].ToString()));
+            if (chkInterest.Checked || chkCharge.Checked)
+            {
+                // ClientNet is Total P/L less the charge and interest shown, summed for the group total.
+                decimal deduction = (chkCharge.Checked ? htmlfigure(source, "Charge") : 0) + (chkInterest.Checked ? htmlfigure(source, "Interest") : 0);
+                for (int i = 0; i < bases.Length; i++)
+                {
+                    decimal clientnet = htmlfigure(source, bases[i] == "Instr." ? "CUSTOMERID_TOTALPLINSTRUCLOSE" : "CUSTOMERID_TOTALPLASSETCLOSE") - deduction;
+                    row["ClientNet(" + bases[i] + "Close)"] = oconverter.formatmoneyinUs(clientnet);
+                    groupnet[i] += clientnet;
+                }
+            }
+            if (source["AppMargin"] != System.DBNull.Value)
+                row["AppMargin"] = oconverter.formatmoneyinUs(Convert.ToDecimal(source["AppMargin"].ToString()));
+            table.Rows.Add(row);
+        }
+        DataRow total = table.NewRow();
+        total[0] = "Branch/Group Total :";
+        htmlfigures(total, rows[0], "GROUP_");
+        if (chkInterest.Checked || chkCharge.Checked)
+            for (int i = 0; i < bases.Length; i++)
+                total["ClientNet(" + bases[i] + "Close)"] = oconverter.formatmoneyinUs(groupnet[i]);
+        table.Rows.Add(total);
+        DivReport.InnerHtml = htmltable(table, null, null);
+        ScriptManager.RegisterStartupScript(this, GetType(), "Display", "Display();", true);
+    }
+    #endregion
+    #region Export
+    protected void ddlExport_SelectedIndexChanged(object sender, EventArgs e)
+    {
+        bool clientwise = ddlrptview.SelectedItem.Value.ToString() == "0";
+        bool detail = ddlrpttype.SelectedItem.Value.ToString().Trim() == "0";
+        if (ddlExport.SelectedItem.Value == "S" && clientwise && detail)
+            export_rpttypeclientwise_clientassetsummary();
+        else if (ddlExport.SelectedItem.Value == "E" && clientwise && detail)
+            export_rpttypeclientwise_detail();
+        else if (ddlExport.SelectedItem.Value == "E" && clientwise)
+            export_rpttypeclientwise_summary();
+        else if (ddlExport.SelectedItem.Value == "E" && detail)
+            export_rpttypescripwise_detail();
+        else
+            return;
+        // The export step: the tables the builder left in ViewState, as one Excel-readable file.
+        Response.Clear();
+        Response.ContentType = "application/vnd.ms-excel";
+        Response.AddHeader("Content-Disposition", "attachment; filename=PortfolioPerformanceReport.xls");
+        Response.Write(htmltable((DataTable)ViewState["dtExport"], (DataTable)ViewState["dtReportHeader"], (DataTable)ViewState["dtReportFooter"]));
+        Response.End();
     }
     #endregion
 }
