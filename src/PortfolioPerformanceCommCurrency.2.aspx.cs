@@ -691,8 +691,10 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 // checked and Interest is not DBNull.
                 if (chkInterest.Checked && dt.Rows[Cnt - 1]["Interest"] != System.DBNull.Value)
                 {
-                    drInterest["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dt.Rows[Cnt - 1]["Interest"].ToString()));
-                    drInterest["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dt.Rows[Cnt - 1]["Interest"].ToString()));
+                    if (ddlmtmcalbasis.SelectedItem.Value.ToString() != "2")
+                        drInterest["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dt.Rows[Cnt - 1]["Interest"].ToString()));
+                    if (ddlmtmcalbasis.SelectedItem.Value.ToString() != "1")
+                        drInterest["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dt.Rows[Cnt - 1]["Interest"].ToString()));
                 }
                 Finaltable.Rows.Add(drInterest);
 
@@ -762,15 +764,14 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         // is still null here, and null concatenates as an empty string.
         if (ddlGroup.SelectedItem.Value.ToString() == "1")
         {
-            revalStr = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "]";
+            revalStr = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
         }
         // ddldate "0" means a single date, shown with dtfor. Any other value means a period, shown
         // with dtfrom and dtto.
         if (ddldate.SelectedItem.Value.ToString() == "0")
         {
-            // No space is added after the bracket. With ddlGroup text "G" and group type "T", the
-            // header reads "Portfolio Performance Report:G Wise [T]Report For" followed by the
-            // date.
+            // With ddlGroup text "G" and group type "T", the header reads "Portfolio Performance
+            // Report:G Wise [T] Report For" followed by the date.
             revalStr = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + revalStr + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
         }
         else

@@ -368,7 +368,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         string Value = null;
         if (ddlGroup.SelectedItem.Value.ToString() == "1")
         {
-            Value = '[' + ddlgrouptype.SelectedItem.Text.ToString().Trim() + ']';
+            Value = '[' + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
         }
        
         // ddldate value "0" means a single report date. Any other value means a from-to period.

@@ -470,15 +470,14 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         // here, and concatenation treats it as empty.
         if (ddlGroup.SelectedItem.Value.ToString() == "1")
         {
-            dt2 = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "]";
+            dt2 = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
         }
         // A ddldate value of "0" means a single date from dtfor. Any other value is a period from
         // dtfrom to dtto. This is a different test from the "1" check that controls the B/F
         // column.
         if (ddldate.SelectedItem.Value.ToString() == "0")
         {
-            // Example: "<group text> Wise [<type>]Report For <date>". No space is inserted between
-            // "]" and "Report".
+            // Example: "<group text> Wise [<type>] Report For <date>".
             dt2 = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + dt2 + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
         }
         else

@@ -452,15 +452,13 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             }
             else
             {
-                // When both bases are shown, the MTM figures here come from the CUSTOMERID_
-                // columns, while the other branches read the GROUP_ columns.
-                if (dtMasterProd.Rows[0]["CUSTOMERID_MTMINSTRUCLOSE"] != System.DBNull.Value)
+                if (dtMasterProd.Rows[0]["GROUP_MTMINSTRUCLOSE"] != System.DBNull.Value)
                 {
-                    workR4["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtMasterProd.Rows[0]["CUSTOMERID_MTMINSTRUCLOSE"].ToString()));
+                    workR4["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtMasterProd.Rows[0]["GROUP_MTMINSTRUCLOSE"].ToString()));
                 }
-                if (dtMasterProd.Rows[0]["CUSTOMERID_MTMASSETCLOSE"] != System.DBNull.Value)
+                if (dtMasterProd.Rows[0]["GROUP_MTMASSETCLOSE"] != System.DBNull.Value)
                 {
-                    workR4["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtMasterProd.Rows[0]["CUSTOMERID_MTMASSETCLOSE"].ToString()));
+                    workR4["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtMasterProd.Rows[0]["GROUP_MTMASSETCLOSE"].ToString()));
                 }
             }
             if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "1")
@@ -518,7 +516,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         string Group = null;
         if (Convert.ToString(ddlGroup.SelectedItem.Value) == "1")
         {
-            Group = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "]";
+            Group = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
         }
 
         // ddldate "0" selects a single date from dtfor; any other value selects the dtfrom to dtto
