@@ -23,12 +23,6 @@ namespace DevExpress.Web.ASPxEditors
             set { ViewState["Value"] = value; }
         }
 
-        protected override void OnPreRender(EventArgs e)
-        {
-            base.OnPreRender(e);
-            Page.RegisterRequiresPostBack(this);
-        }
-
         protected override void Render(HtmlTextWriter writer)
         {
             writer.AddAttribute(HtmlTextWriterAttribute.Type, "text");
