@@ -62,8 +62,6 @@ static class Program
                         WritePreLogin(reply);
                     else if (type == 0x10)
                         WriteLoginAck(reply);
-                    else if (type == 0x06)
-                        WriteDone(reply, 0xFD, 0x20, 0);
                     else if (type == 0x01)
                         RunBatch(reply, body);
                     else if (type == 0x03)
@@ -313,7 +311,7 @@ static class Program
         }
     }
 
-    // A parameter's TYPE_INFO and value: NVARCHAR (also as PLP for nvarchar(max)), DATETIMN and INTN.
+    // A parameter's TYPE_INFO and value: NVARCHAR (also as PLP for nvarchar(max)) and DATETIMN.
     static object ReadValue(byte[] body, ref int at)
     {
         byte type = body[at++];
@@ -343,14 +341,12 @@ static class Program
             at += 4;
             return Encoding.Unicode.GetString(text.ToArray());
         }
-        if (type == 0x6F || type == 0x26)
+        if (type == 0x6F)
         {
             int length = body[at + 1];
             at += 2 + length;
             if (length == 0)
                 return null;
-            if (type == 0x26)
-                return length == 8 ? BitConverter.ToInt64(body, at - length) : length == 4 ? BitConverter.ToInt32(body, at - length) : length == 2 ? BitConverter.ToInt16(body, at - length) : (object)body[at - length];
             int days = BitConverter.ToInt32(body, at - 8);
             uint ticks = BitConverter.ToUInt32(body, at - 4);
             return new DateTime(1900, 1, 1).AddDays(days).AddMilliseconds(ticks * 10.0 / 3.0);
