@@ -6,11 +6,7 @@
     <title>Portfolio Performance</title>
     <script type="text/javascript">
         function Show(id, show) { document.getElementById(id).style.display = show ? '' : 'none'; }
-        function Page_Load() {
-            Show('divReportArea', false);
-            fnddldate();
-            fnddlGroup();
-        }
+        function Page_Load() { Show('divReportArea', false); }
         function SignOff() { window.location = '../stubs/Login.aspx'; }
         function NORECORD(n) {
             Show('divReportArea', false);
