@@ -97,6 +97,16 @@ public class PageTests
     }
 
     [Fact]
+    public void ClientWiseSummary_AcrossExchange_CountsTheCompanysOtherExchanges()
+    {
+        var page = PageClient.SignedIn();
+        page.Show("ddldate", "1", "ddlrpttype", "1", "chkinstrutype$3", "ACROSS");
+        page.Post("cmbgroup", "2");
+        Assert.Equal("1,100.00", Cell(page.Report, "Deepa Mehta", "Total P/L (Instr.Close)"));
+        Assert.Equal("4,200.00", Cell(page.Report, "Branch/Group Total :", "Total P/L (Instr.Close)"));
+    }
+
+    [Fact]
     public void InstrumentWiseDetail_ShowsOneContract_AndItsAssetTotal()
     {
         var page = PageClient.SignedIn();
@@ -197,7 +207,7 @@ public class PageTests
         page.Show("ddldate", "1", "ddlrptview", "1", "ddlmtmcalbasis", "0");
         string file = page.Post("ddlExport", "E");
         Assert.Equal("9,000.00", Cell(file, "Asset Total :", "MTM (Instr.Close)"));
-        Assert.Equal("619,000.00", Cell(file, "Asset Total :", "MTM (Asset.Close)"));
+        Assert.Equal("3,000.00", Cell(file, "Asset Total :", "MTM (Asset.Close)"));
     }
 
     [Fact]

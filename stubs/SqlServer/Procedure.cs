@@ -199,7 +199,10 @@ static class Procedure
         f["CLOSEPRICEINSTRU"] = closeInstrument;
         f["CLOSEPRICEASSET"] = closeAsset;
         f["MTMINSTRUCLOSE"] = cfQty * (closeInstrument - residual);
-        f["MTMASSETCLOSE"] = cfQty * (closeAsset - residual);
+        // An option's value at the asset's close is its intrinsic value.
+        decimal strike = decimal.Parse(row.Text["STRIKEPRICE"], CultureInfo.InvariantCulture);
+        decimal assetValue = row.Text["SERIES"] == "CE" ? Math.Max(0, closeAsset - strike) : row.Text["SERIES"] == "PE" ? Math.Max(0, strike - closeAsset) : closeAsset;
+        f["MTMASSETCLOSE"] = cfQty * (assetValue - residual);
         f["TOTALPLINSTRUCLOSE"] = booked + f["MTMINSTRUCLOSE"];
         f["TOTALPLASSETCLOSE"] = booked + f["MTMASSETCLOSE"];
         f["EXPOSURE"] = Math.Abs(cfQty) * closeInstrument;

@@ -28,7 +28,6 @@ static class Program
         Db.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
         Db.CreateFunction("month", (string date) => date == null ? (int?)null : DateTime.Parse(date, CultureInfo.InvariantCulture).Month);
         Db.CreateFunction("year", (string date) => date == null ? (int?)null : DateTime.Parse(date, CultureInfo.InvariantCulture).Year);
-        Db.CreateFunction("isnull", (object value, object replacement) => value ?? replacement);
         string folder = AppContext.BaseDirectory;
         foreach (string script in new[] { "schema.sql", "seed.sql" })
             using (var cmd = new SqliteCommand(File.ReadAllText(Path.Combine(folder, script)), Db))
@@ -242,8 +241,9 @@ static class Program
     {
         int headers = BitConverter.ToInt32(body, 0);
         string sql = Encoding.Unicode.GetString(body, headers, body.Length - headers);
-        // T-SQL forms SQLite lacks: [name] brackets and "top N".
+        // T-SQL forms SQLite lacks: [name] brackets, "top N" and isnull(), which SQLite reads as its own operator.
         sql = Regex.Replace(sql, @"\[(\w+)\]", "$1");
+        sql = Regex.Replace(sql, @"\bisnull\(", "ifnull(", RegexOptions.IgnoreCase);
         Match top = Regex.Match(sql, @"\btop\s+(\d+)\b", RegexOptions.IgnoreCase);
         if (top.Success)
             sql = sql.Remove(top.Index, top.Length) + " LIMIT " + top.Groups[1].Value;
