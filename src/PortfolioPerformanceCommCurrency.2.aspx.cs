@@ -126,11 +126,11 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             // The distinct pairs of CUSTOMERID and CLIENTNAME give one entry per client in this
             // group. Their order follows first appearance in dtgroup.
             Distinctclient = dv2.ToTable(true, "CUSTOMERID", "CLIENTNAME");
+            // cmbclient is cleared and rebound for each group and then acts as the client list for
+            // the loop below. Its Value is the CUSTOMERID used in the filter.
+            cmbclient.Items.Clear();
             if (Distinctclient.Rows.Count > 0)
             {
-                // cmbclient is rebound for each group and then acts as the client list for the
-                // loop below. Its Value is the CUSTOMERID used in the filter.
-                cmbclient.Items.Clear();
                 cmbclient.DataSource = Distinctclient;
                 cmbclient.DataValueField = "CUSTOMERID";
                 cmbclient.DataTextField = "CLIENTNAME";

@@ -256,8 +256,10 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 _totalPL = new decimal();
             }
 
-            // Group-level figures are read from the first client row of the filtered group, so
-            // each group in cmbgroup is expected to match at least one dataset row.
+            // Group-level figures are read from the first client row of the filtered group, so a
+            // group with no rows has no total.
+            if (licenseNo.Rows.Count == 0)
+                continue;
             DataRow dr1 = reportExport.NewRow();
             dr1["Client Name"] = "Branch/Group Total :";
             if (licenseNo.Rows[0]["GROUP_BOOKEDPL"] != System.DBNull.Value)

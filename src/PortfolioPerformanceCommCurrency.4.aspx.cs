@@ -108,9 +108,9 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             // Distinct (CUSTOMERID, CLIENTNAME) pairs within this group become the client list
             // that cmbclient is rebound to.
             Distinctclient = view3.ToTable(true, "CUSTOMERID".Trim(), "CLIENTNAME".Trim());
+            cmbclient.Items.Clear();
             if (Distinctclient.Rows.Count > 0)
             {
-                cmbclient.Items.Clear();
                 cmbclient.DataSource = Distinctclient;
                 cmbclient.DataValueField = "CUSTOMERID";
                 cmbclient.DataTextField = "CLIENTNAME";

@@ -120,15 +120,13 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             // SCRIPNAMEs, it gives two list items, and each of them lists every row of that
             // PRODUCTID.
             Distinctclient = dvMasterProdDistAllClient.ToTable(true, "PRODUCTID", "SCRIPNAME");
-            // When the asset has no rows, the list keeps its previous items, so the loop below
-            // runs over the previous asset's scrips. The asset total further down also reads
-            // Rows[0]. Every item in cmbgroup is therefore expected to have at least one row in
-            // the dataset.
+            // The list is cleared first, so an asset with no rows lists no scrips and only its
+            // heading is written.
+            cmbclient.Items.Clear();
             if (Distinctclient.Rows.Count > 0)
             {
                 // The cmbclient control holds the scrip list for this asset. After the export it
                 // still shows the scrips of the last asset.
-                cmbclient.Items.Clear();
                 cmbclient.DataSource = Distinctclient;
                 cmbclient.DataValueField = "PRODUCTID";
                 cmbclient.DataTextField = "SCRIPNAME";
@@ -397,8 +395,10 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 dt_Create.Rows.Add(workR2);
             }
 
-            // The asset total reads the GROUP_ figures from the first row of the asset. It runs
-            // even when the scrip loop added nothing.
+            // The asset total reads the GROUP_ figures from the first row of the asset, so an
+            // asset with no rows has none.
+            if (dtMasterProd.Rows.Count == 0)
+                continue;
             DataRow workR4;
             workR4 = dt_Create.NewRow();
             workR4[0] = "Asset Total :";

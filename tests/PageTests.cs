@@ -210,6 +210,23 @@ public class PageTests
         Assert.Equal("3,000.00", Cell(file, "Asset Total :", "MTM (Asset.Close)"));
     }
 
+    // The view is changed without Show, so no group of the export matches a row of the report:
+    // each group is written as its heading alone.
+    [Theory]
+    [InlineData("1", "0", "0", "E")]
+    [InlineData("1", "0", "0", "S")]
+    [InlineData("1", "1", "0", "E")]
+    [InlineData("0", "0", "1", "E")]
+    public void Export_OfGroupsWithoutRows_WritesOnlyTheirHeadings(string shown, string type, string view, string export)
+    {
+        var page = PageClient.SignedIn();
+        page.Show("ddldate", "1", "ddlrptview", shown, "ddlrpttype", type);
+        string file = page.Post("ddlrptview", view, "ddlExport", export);
+        Assert.Equal("application/vnd.ms-excel", page.Response.Content.Headers.ContentType.MediaType);
+        var rows = PageClient.Rows(file);
+        Assert.All(rows.Skip(3).Take(rows.Count - 4), r => Assert.Single(r));
+    }
+
     [Fact]
     public void Export_OfTheInstrumentWiseSummary_SendsNothing()
     {
