@@ -68,9 +68,9 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             dt.Columns.Add("Total P/L (Asset.Close)", Type.GetType("System.String"));
         }
         dt.Columns.Add("CloseValue", Type.GetType("System.String"));
-        // Although named ticker, this holds the MASTERPRODUCTID of the row before, so the loop can
-        // tell when one product's run of rows ends.
-        string ticker = null;
+        // This holds the MASTERPRODUCTID of the row before, so the loop can tell when one
+        // product's run of rows ends.
+        string masterasset = null;
         int k;
         for (int j = 0; j < cmbgroup.Items.Count; j++)
         {
@@ -150,7 +150,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 DataTable secTable1 = new DataTable();
                 secTable1 = dview1.ToTable();
                 // Reset for each client, so the first row of a client never triggers an asset row.
-                ticker = null;
+                masterasset = null;
                 // An asset row is written only when MASTERPRODUCTID changes, using row k - 1, the
                 // last row of the run just ended. This assumes a product's rows are contiguous. If
                 // product A appears, then B, then A again, A is written twice.
@@ -158,7 +158,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 {
                     // Example: for products A, A, B, the change at k = 2 writes A from row 1. The
                     // last product, B, is written after the loop.
-                    if (ticker != null && ticker != secTable1.Rows[k]["MASTERPRODUCTID"].ToString())
+                    if (masterasset != null && masterasset != secTable1.Rows[k]["MASTERPRODUCTID"].ToString())
                     {
                         DataRow drr = dt.NewRow();
                         // A null ticker leaves Asset empty, and the row is still added.
@@ -262,7 +262,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                         dt.Rows.Add(drr);
                         
                     }
-                    ticker = secTable1.Rows[k]["MASTERPRODUCTID"].ToString();
+                    masterasset = secTable1.Rows[k]["MASTERPRODUCTID"].ToString();
                 }
 
                 // Writes the last product's row. After the loop k equals the row count, so k - 1
@@ -456,21 +456,21 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
 
         // Single quotes are doubled before the session value is placed in the SQL literal. The
         // first row's cmp_Name becomes the report title, so a company must match.
-        DataTable dt6 = oDBEngine.GetDataTable("tbl_master_company", "cmp_Name", " cmp_internalId='" + Session["LastCompany"].ToString().Replace("'", "''") + "'");
+        DataTable dt_Company = oDBEngine.GetDataTable("tbl_master_company", "cmp_Name", " cmp_internalId='" + Session["LastCompany"].ToString().Replace("'", "''") + "'");
 
         dtHeader.Columns.Add(new DataColumn("Header", typeof(string)));
         DataRow hr0 = dtHeader.NewRow();
-        hr0[0] = dt6.Rows[0][0].ToString();
+        hr0[0] = dt_Company.Rows[0][0].ToString();
         dtHeader.Rows.Add(hr0);
 
 
         DataRow hr1 = dtHeader.NewRow();
-        string dt2 = null;
-        // The bracketed group type is added only when ddlGroup is "1". Otherwise dt2 is still null
-        // here, and concatenation treats it as empty.
+        string reportTitle = null;
+        // The bracketed group type is added only when ddlGroup is "1". Otherwise reportTitle is
+        // still null here, and concatenation treats it as empty.
         if (ddlGroup.SelectedItem.Value.ToString() == "1")
         {
-            dt2 = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
+            reportTitle = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
         }
         // A ddldate value of "0" means a single date from dtfor. Any other value is a period from
         // dtfrom to dtto. This is a different test from the "1" check that controls the B/F
@@ -478,13 +478,13 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         if (ddldate.SelectedItem.Value.ToString() == "0")
         {
             // Example: "<group text> Wise [<type>] Report For <date>".
-            dt2 = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + dt2 + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
+            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
         }
         else
         {
-            dt2 = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + dt2 + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2 (dtto.Value.ToString());
+            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2 (dtto.Value.ToString());
         }
-        hr1[0] = "Portfolio Performance Report:" + dt2;
+        hr1[0] = "Portfolio Performance Report:" + reportTitle;
         dtHeader.Rows.Add(hr1);
         // Three empty header rows leave blank lines between the title and the table.
         DataRow hr2 = dtHeader.NewRow();

@@ -759,12 +759,12 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         drReportHeader1[0] = custcomp.Rows[0][0].ToString();
         dtReportHeader.Rows.Add(drReportHeader1);
         DataRow drReportHeader2 = dtReportHeader.NewRow();
-        string revalStr = null;
-        // The bracketed group type is added only when ddlGroup's value is "1". Otherwise revalStr
+        string reportTitle = null;
+        // The bracketed group type is added only when ddlGroup's value is "1". Otherwise reportTitle
         // is still null here, and null concatenates as an empty string.
         if (ddlGroup.SelectedItem.Value.ToString() == "1")
         {
-            revalStr = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
+            reportTitle = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
         }
         // ddldate "0" means a single date, shown with dtfor. Any other value means a period, shown
         // with dtfrom and dtto.
@@ -772,13 +772,13 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         {
             // With ddlGroup text "G" and group type "T", the header reads "Portfolio Performance
             // Report:G Wise [T] Report For" followed by the date.
-            revalStr = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + revalStr + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
+            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
         }
         else
         {
-            revalStr = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + revalStr + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString());
+            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString());
         }
-        drReportHeader2[0] = "Portfolio Performance Report:" + revalStr;
+        drReportHeader2[0] = "Portfolio Performance Report:" + reportTitle;
         dtReportHeader.Rows.Add(drReportHeader2);
         DataRow drReportHeader3 = dtReportHeader.NewRow();
         // Three empty header rows act as spacing between the title and the data in the export.

@@ -20,7 +20,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
     void export_rpttypeclientwise_summary()
     {
         decimal _charge = new decimal();
-        decimal _interst = new decimal();
+        decimal _interest = new decimal();
         decimal _totalPL = new decimal();
         decimal _clientnetInstr = new decimal();
         decimal _clientnetAsset = new decimal();
@@ -103,7 +103,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         // Groups are exported in the order they appear in cmbgroup.
         for (i = 0; i < cmbgroup.Items.Count; i++)
         {
-            int scheme;
+            int j;
             DataRow dr = reportExport.NewRow();
             // The heading row carries only the group label and the UCC value. Its amount columns
             // stay empty.
@@ -115,57 +115,57 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             view = ds.Tables[0].DefaultView;
             // GRPID is compared as a quoted string against the combo item's value.
             view.RowFilter = "GRPID='" + cmbgroup.Items[i].Value + "'";
-            DataTable licenseNo = new DataTable();
-            licenseNo = view.ToTable();
+            DataTable dtgroup = new DataTable();
+            dtgroup = view.ToTable();
 
-            for (scheme = 0; scheme < licenseNo.Rows.Count; scheme++)
+            for (j = 0; j < dtgroup.Rows.Count; j++)
             {
                 dr = reportExport.NewRow();
-                dr["Client Name"] = licenseNo.Rows[scheme]["CLIENTNAME"].ToString().Trim(); 
-                dr["UCC"] = licenseNo.Rows[scheme]["UCC"].ToString().Trim();
+                dr["Client Name"] = dtgroup.Rows[j]["CLIENTNAME"].ToString().Trim(); 
+                dr["UCC"] = dtgroup.Rows[j]["UCC"].ToString().Trim();
                 // A null source value leaves the cell empty rather than writing zero.
-                if (licenseNo.Rows[scheme]["CUSTOMERID_BOOKEDPL"] != System.DBNull.Value)
+                if (dtgroup.Rows[j]["CUSTOMERID_BOOKEDPL"] != System.DBNull.Value)
                 {
-                    dr["Booked P/L"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_BOOKEDPL"].ToString()));
+                    dr["Booked P/L"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_BOOKEDPL"].ToString()));
                 }
                 if (chknetpremium.Checked)
                 {
-                    if (licenseNo.Rows[scheme]["CUSTOMERID_Premium"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["CUSTOMERID_Premium"] != System.DBNull.Value)
                     {
-                        dr["Premium"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_Premium"].ToString()));
+                        dr["Premium"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_Premium"].ToString()));
                     }
                 }
                 if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "1")
                 {
-                    if (licenseNo.Rows[scheme]["CUSTOMERID_MTMINSTRUCLOSE"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["CUSTOMERID_MTMINSTRUCLOSE"] != System.DBNull.Value)
                     {
-                        dr["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_MTMINSTRUCLOSE"].ToString()));
+                        dr["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_MTMINSTRUCLOSE"].ToString()));
                     }
                 }
                 else if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "2")
                 {
-                    if (licenseNo.Rows[scheme]["CUSTOMERID_MTMASSETCLOSE"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["CUSTOMERID_MTMASSETCLOSE"] != System.DBNull.Value)
                     {
-                        dr["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_MTMASSETCLOSE"].ToString()));
+                        dr["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_MTMASSETCLOSE"].ToString()));
                     }
                 }
                 else
                 {
-                    if (licenseNo.Rows[scheme]["CUSTOMERID_MTMINSTRUCLOSE"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["CUSTOMERID_MTMINSTRUCLOSE"] != System.DBNull.Value)
                     {
-                        dr["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_MTMINSTRUCLOSE"].ToString()));
+                        dr["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_MTMINSTRUCLOSE"].ToString()));
                     }
 
-                    if (licenseNo.Rows[scheme]["CUSTOMERID_MTMASSETCLOSE"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["CUSTOMERID_MTMASSETCLOSE"] != System.DBNull.Value)
                     {
-                        dr["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_MTMASSETCLOSE"].ToString()));
+                        dr["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_MTMASSETCLOSE"].ToString()));
                     }
                 }
                 if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "1")
                 {
-                    if (licenseNo.Rows[scheme]["CUSTOMERID_TOTALPLINSTRUCLOSE"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["CUSTOMERID_TOTALPLINSTRUCLOSE"] != System.DBNull.Value)
                     {
-                        dr["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_TOTALPLINSTRUCLOSE"].ToString()));
+                        dr["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_TOTALPLINSTRUCLOSE"].ToString()));
                         // The total is parsed back from the formatted cell text rather than from
                         // the source column, so the ClientNet figure depends on the
                         // formatmoneyinUs output converting back to decimal under the current
@@ -175,40 +175,40 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 }
                 else if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "2")
                 {
-                    if (licenseNo.Rows[scheme]["CUSTOMERID_TOTALPLASSETCLOSE"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["CUSTOMERID_TOTALPLASSETCLOSE"] != System.DBNull.Value)
                     {
-                        dr["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_TOTALPLASSETCLOSE"].ToString()));
+                        dr["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_TOTALPLASSETCLOSE"].ToString()));
                         _totalPLAsset = Convert.ToDecimal(dr["Total P/L (Asset.Close)"].ToString());
                     }
                 }
 
                 else
                 {
-                    if (licenseNo.Rows[scheme]["CUSTOMERID_TOTALPLINSTRUCLOSE"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["CUSTOMERID_TOTALPLINSTRUCLOSE"] != System.DBNull.Value)
                     {
-                        dr["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_TOTALPLINSTRUCLOSE"].ToString()));
+                        dr["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_TOTALPLINSTRUCLOSE"].ToString()));
                         _totalPL = Convert.ToDecimal(dr["Total P/L (Instr.Close)"].ToString());
                     }
-                    if (licenseNo.Rows[scheme]["CUSTOMERID_TOTALPLASSETCLOSE"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["CUSTOMERID_TOTALPLASSETCLOSE"] != System.DBNull.Value)
                     {
-                        dr["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_TOTALPLASSETCLOSE"].ToString()));
+                        dr["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_TOTALPLASSETCLOSE"].ToString()));
                         _totalPLAsset = Convert.ToDecimal(dr["Total P/L (Asset.Close)"].ToString());
                     }
                 }
                 if (chkCharge.Checked)
                 {
-                    if (licenseNo.Rows[scheme]["Charge"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["Charge"] != System.DBNull.Value)
                     {
-                        dr["Charge"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["Charge"]));
+                        dr["Charge"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["Charge"]));
                         _charge = Convert.ToDecimal(dr["Charge"].ToString());
                     }
                 }
                 if (chkInterest.Checked)
                 {
-                    if (licenseNo.Rows[scheme]["Interest"] != System.DBNull.Value)
+                    if (dtgroup.Rows[j]["Interest"] != System.DBNull.Value)
                     {
-                        dr["Interest"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["Interest"]));
-                        _interst = Convert.ToDecimal(dr["Interest"]);
+                        dr["Interest"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["Interest"]));
+                        _interest = Convert.ToDecimal(dr["Interest"]);
                     }
                 }
                 // ClientNet is Total P/L minus Charge minus Interest. For example, a total of
@@ -218,110 +218,110 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 {
                     if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "1")
                     {
-                        dr["ClientNet(Instr.Close)"] = oconverter.formatmoneyinUs(_totalPL - _charge - _interst);
+                        dr["ClientNet(Instr.Close)"] = oconverter.formatmoneyinUs(_totalPL - _charge - _interest);
                         // The ClientNet figures are summed across the clients of the group here
                         // because the source rows have no group-level ClientNet column. The group
                         // total row prints this sum, and it is reset once that row is written.
-                        _clientnetInstr = _clientnetInstr + (_totalPL - _charge - _interst);
+                        _clientnetInstr = _clientnetInstr + (_totalPL - _charge - _interest);
                     }
                     else if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "2")
                     {
-                        dr["ClientNet(Asset.Close)"] = oconverter.formatmoneyinUs(_totalPLAsset - _charge - _interst);
-                        _clientnetAsset = _clientnetAsset + (_totalPLAsset - _charge - _interst);
+                        dr["ClientNet(Asset.Close)"] = oconverter.formatmoneyinUs(_totalPLAsset - _charge - _interest);
+                        _clientnetAsset = _clientnetAsset + (_totalPLAsset - _charge - _interest);
                     }
                     else
                     {
-                        dr["ClientNet(Instr.Close)"] = oconverter.formatmoneyinUs(_totalPL - _charge - _interst);
-                        _clientnetInstr = _clientnetInstr + (_totalPL - _charge - _interst);
-                        dr["ClientNet(Asset.Close)"] = oconverter.formatmoneyinUs(_totalPLAsset - _charge - _interst);
-                        _clientnetAsset = _clientnetAsset + (_totalPLAsset - _charge - _interst);
+                        dr["ClientNet(Instr.Close)"] = oconverter.formatmoneyinUs(_totalPL - _charge - _interest);
+                        _clientnetInstr = _clientnetInstr + (_totalPL - _charge - _interest);
+                        dr["ClientNet(Asset.Close)"] = oconverter.formatmoneyinUs(_totalPLAsset - _charge - _interest);
+                        _clientnetAsset = _clientnetAsset + (_totalPLAsset - _charge - _interest);
                     }
                 }
                 // CloseValue is filled from the exposure columns.
-                if (licenseNo.Rows[scheme]["CUSTOMERID_Exposure"] != System.DBNull.Value)
+                if (dtgroup.Rows[j]["CUSTOMERID_Exposure"] != System.DBNull.Value)
                 {
-                    dr["CloseValue"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["CUSTOMERID_Exposure"].ToString()));
+                    dr["CloseValue"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["CUSTOMERID_Exposure"].ToString()));
                 }
-                if (licenseNo.Rows[scheme]["AppMargin"] != System.DBNull.Value)
+                if (dtgroup.Rows[j]["AppMargin"] != System.DBNull.Value)
                 {
-                    dr["AppMargin"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[scheme]["AppMargin"].ToString()));
+                    dr["AppMargin"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[j]["AppMargin"].ToString()));
                 }
                 reportExport.Rows.Add(dr);
                 // Per-client figures are reset after each row so that a client whose Charge,
                 // Interest or Total P/L is null counts as zero in ClientNet instead of inheriting
                 // the previous client's value.
                 _charge = new decimal();
-                _interst = new decimal();
+                _interest = new decimal();
                 _totalPLAsset = new decimal();
                 _totalPL = new decimal();
             }
 
             // Group-level figures are read from the first client row of the filtered group, so a
             // group with no rows has no total.
-            if (licenseNo.Rows.Count == 0)
+            if (dtgroup.Rows.Count == 0)
                 continue;
             DataRow dr1 = reportExport.NewRow();
             dr1["Client Name"] = "Branch/Group Total :";
-            if (licenseNo.Rows[0]["GROUP_BOOKEDPL"] != System.DBNull.Value)
+            if (dtgroup.Rows[0]["GROUP_BOOKEDPL"] != System.DBNull.Value)
             {
-                dr1["Booked P/L"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_BOOKEDPL"].ToString()));
+                dr1["Booked P/L"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_BOOKEDPL"].ToString()));
             }
             if (chknetpremium.Checked)
             {
-                if (licenseNo.Rows[0]["GROUP_Premium"] != System.DBNull.Value)
+                if (dtgroup.Rows[0]["GROUP_Premium"] != System.DBNull.Value)
                 {
-                    dr1["Premium"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_Premium"].ToString()));
+                    dr1["Premium"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_Premium"].ToString()));
                 }
             }
             if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "1")
             {
-                if (licenseNo.Rows[0]["GROUP_MTMINSTRUCLOSE"] != System.DBNull.Value)
+                if (dtgroup.Rows[0]["GROUP_MTMINSTRUCLOSE"] != System.DBNull.Value)
                 {
-                    dr1["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_MTMINSTRUCLOSE"].ToString()));
+                    dr1["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_MTMINSTRUCLOSE"].ToString()));
                 }
             }
             else if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "2")
             {
-                if (licenseNo.Rows[0]["GROUP_MTMASSETCLOSE"] != System.DBNull.Value)
+                if (dtgroup.Rows[0]["GROUP_MTMASSETCLOSE"] != System.DBNull.Value)
                 {
-                    dr1["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_MTMASSETCLOSE"].ToString()));
+                    dr1["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_MTMASSETCLOSE"].ToString()));
                 }
             }
             else
             {
-                if (licenseNo.Rows[0]["GROUP_MTMINSTRUCLOSE"] != System.DBNull.Value)
+                if (dtgroup.Rows[0]["GROUP_MTMINSTRUCLOSE"] != System.DBNull.Value)
                 {
-                    dr1["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_MTMINSTRUCLOSE"].ToString()));
+                    dr1["MTM (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_MTMINSTRUCLOSE"].ToString()));
                 }
 
-                if (licenseNo.Rows[0]["GROUP_MTMASSETCLOSE"] != System.DBNull.Value)
+                if (dtgroup.Rows[0]["GROUP_MTMASSETCLOSE"] != System.DBNull.Value)
                 {
-                    dr1["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_MTMASSETCLOSE"].ToString()));
+                    dr1["MTM (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_MTMASSETCLOSE"].ToString()));
                 }
             }
             if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "1")
             {
-                if (licenseNo.Rows[0]["GROUP_TOTALPLINSTRUCLOSE"] != System.DBNull.Value)
+                if (dtgroup.Rows[0]["GROUP_TOTALPLINSTRUCLOSE"] != System.DBNull.Value)
                 {
-                    dr1["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_TOTALPLINSTRUCLOSE"].ToString()));
+                    dr1["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_TOTALPLINSTRUCLOSE"].ToString()));
                 }
             }
             else if (ddlmtmcalbasis.SelectedItem.Value.ToString() == "2")
             {
-                if (licenseNo.Rows[0]["GROUP_TOTALPLASSETCLOSE"] != System.DBNull.Value)
+                if (dtgroup.Rows[0]["GROUP_TOTALPLASSETCLOSE"] != System.DBNull.Value)
                 {
-                    dr1["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_TOTALPLASSETCLOSE"].ToString()));
+                    dr1["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_TOTALPLASSETCLOSE"].ToString()));
                 }
             }
             else
             {
-                if (licenseNo.Rows[0]["GROUP_TOTALPLINSTRUCLOSE"] != System.DBNull.Value)
+                if (dtgroup.Rows[0]["GROUP_TOTALPLINSTRUCLOSE"] != System.DBNull.Value)
                 {
-                    dr1["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_TOTALPLINSTRUCLOSE"].ToString()));
+                    dr1["Total P/L (Instr.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_TOTALPLINSTRUCLOSE"].ToString()));
                 }
-                if (licenseNo.Rows[0]["GROUP_TOTALPLASSETCLOSE"] != System.DBNull.Value)
+                if (dtgroup.Rows[0]["GROUP_TOTALPLASSETCLOSE"] != System.DBNull.Value)
                 {
-                    dr1["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_TOTALPLASSETCLOSE"].ToString()));
+                    dr1["Total P/L (Asset.Close)"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_TOTALPLASSETCLOSE"].ToString()));
                 }
             }
             if (chkInterest.Checked || chkCharge.Checked)
@@ -341,9 +341,9 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 }
             }
             // The group total row fills CloseValue from GROUP_Exposure and leaves AppMargin empty.
-            if (licenseNo.Rows[0]["GROUP_Exposure"] != System.DBNull.Value)
+            if (dtgroup.Rows[0]["GROUP_Exposure"] != System.DBNull.Value)
             {
-                dr1["CloseValue"] = oconverter.formatmoneyinUs(Convert.ToDecimal(licenseNo.Rows[0]["GROUP_Exposure"].ToString()));
+                dr1["CloseValue"] = oconverter.formatmoneyinUs(Convert.ToDecimal(dtgroup.Rows[0]["GROUP_Exposure"].ToString()));
             }
             reportExport.Rows.Add(dr1);
             // The ClientNet sums are cleared after each group total row so the next group starts
@@ -357,33 +357,33 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         DataTable dtFooter = new DataTable();
         // The company comes from the session. Single quotes are doubled because the id is placed
         // inside a SQL string literal. The lookup is expected to return at least one row.
-        DataTable dtbrname = oDBEngine.GetDataTable("tbl_master_company", "cmp_Name", " cmp_internalId='" + Session["LastCompany"].ToString().Replace("'", "''") + "'");
+        DataTable dt_Company = oDBEngine.GetDataTable("tbl_master_company", "cmp_Name", " cmp_internalId='" + Session["LastCompany"].ToString().Replace("'", "''") + "'");
         dtHeader.Columns.Add(new DataColumn("Header", typeof(string)));
 
         DataRow row1 = dtHeader.NewRow();
-        row1[0] = dtbrname.Rows[0][0].ToString();
+        row1[0] = dt_Company.Rows[0][0].ToString();
         dtHeader.Rows.Add(row1);
 
         DataRow row2 = dtHeader.NewRow();
         // The bracketed group type is added only when ddlGroup has value "1". Otherwise the null
-        // Value adds nothing when it is concatenated.
-        string Value = null;
+        // reportTitle adds nothing when it is concatenated.
+        string reportTitle = null;
         if (ddlGroup.SelectedItem.Value.ToString() == "1")
         {
-            Value = '[' + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
+            reportTitle = '[' + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
         }
        
         // ddldate value "0" means a single report date. Any other value means a from-to period.
         if (ddldate.SelectedItem.Value.ToString() == "0")
         {
-            Value = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + Value + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
+            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
         }
         else
         {
-            Value = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + Value + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString()) + ""; ;
+            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString()) + ""; ;
           
         }
-        row2[0] ="Portfolio Performance Report:" + Value;
+        row2[0] ="Portfolio Performance Report:" + reportTitle;
         dtHeader.Rows.Add(row2);
 
         // Three empty rows separate the title lines from the table in the export.

@@ -511,26 +511,26 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
 
         DataRow headerRow2 = dtReportHeader.NewRow();
 
-        // Group stays null unless ddlGroup is "1". A null string concatenates as empty, so the
-        // heading then runs straight from " Wise " into "Report For" or "Report Period".
-        string Group = null;
+        // reportTitle stays null unless ddlGroup is "1". A null string concatenates as empty, so
+        // the heading then runs straight from " Wise " into "Report For" or "Report Period".
+        string reportTitle = null;
         if (Convert.ToString(ddlGroup.SelectedItem.Value) == "1")
         {
-            Group = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
+            reportTitle = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
         }
 
         // ddldate "0" selects a single date from dtfor; any other value selects the dtfrom to dtto
         // range. The B/F column appears only for "1".
         if (Convert.ToString(ddldate.SelectedItem.Value) == "0")
         {
-            Group = (ddlGroup.SelectedItem.Text.ToString().Trim()) + " Wise " + (Group) + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
+            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
         }
         else
         {
-            Group = (ddlGroup.SelectedItem.Text.ToString().Trim()) + " Wise " + (Group) + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString());
+            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString());
         }
 
-        headerRow2[0] = "Portfolio Performance Report:" + (Group);
+        headerRow2[0] = "Portfolio Performance Report:" + reportTitle;
 
         dtReportHeader.Rows.Add(headerRow2);
 

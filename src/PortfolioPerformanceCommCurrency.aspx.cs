@@ -26,7 +26,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         // Page_Load still runs.
         if (HttpContext.Current.Session["userid"] == null)
         {
-            Page.ClientScript.RegisterStartupScript(GetType(), "SighOff", "<script>SignOff();</script>");
+            Page.ClientScript.RegisterStartupScript(GetType(), "SignOff", "<script>SignOff();</script>");
         }
         if (!IsPostBack)
         {
@@ -129,8 +129,8 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 // For Clients and Expiry, the id is the part before '-' inside the part before
                 // ';', wrapped in single quotes. For example, "Clients~C01-x;A,C02-y;B" gives
                 // "'C01','C02'".
-                string[] Single_Paramters1 = var_Parameters[i].Split(';');
-                string[] Single_Parameters = Single_Paramters1[0].Split('-');
+                string[] Single_Parameters1 = var_Parameters[i].Split(';');
+                string[] Single_Parameters = Single_Parameters1[0].Split('-');
                 if (finalvariable == "")
                 {
                     if (CallParameters[0] == "MAILEMPLOYEE")
@@ -140,7 +140,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                     else
                     {
                         finalvariable = "'" + Single_Parameters[0] + "'";
-                        finalvariable2 = "'" + Single_Parameters[0] + "';" + Single_Paramters1[1];
+                        finalvariable2 = "'" + Single_Parameters[0] + "';" + Single_Parameters1[1];
                     }
 
                 }
@@ -154,7 +154,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                     else
                     {
                         finalvariable = finalvariable + ",'" + Single_Parameters[0] + "'";
-                        finalvariable2 = finalvariable2 + ",'" + Single_Parameters[0] + "';" + Single_Paramters1[1];
+                        finalvariable2 = finalvariable2 + ",'" + Single_Parameters[0] + "';" + Single_Parameters1[1];
 
                     }
                 }
@@ -361,7 +361,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
     private void procedure()
     {
         string Islcm = "UnChk";
-        string segment_check = null;
+        string instrumentFilter = null;
         // Resetting to the user's segment on every run stops ids appended by fn_segment from
         // piling up across postbacks.
         this.ViewState["segment"] = Convert.ToInt32(Session["usersegid"].ToString());
@@ -372,25 +372,25 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             {
                 if (listItem.Value == "FUT")
                 {
-                    if (segment_check == null)
+                    if (instrumentFilter == null)
                     {
-                        segment_check = "(Commodity_Identifier LIKE  '" + listItem.Value + "%'";
+                        instrumentFilter = "(Commodity_Identifier LIKE  '" + listItem.Value + "%'";
                     }
                     else
                     {
-                        segment_check += " or Commodity_Identifier LIKE '" + listItem.Value + "%'";
+                        instrumentFilter += " or Commodity_Identifier LIKE '" + listItem.Value + "%'";
                     }
                 }
                 
                 else if (listItem.Value == "C" || listItem.Value == "P")
                 {
-                    if (segment_check == null)
+                    if (instrumentFilter == null)
                     {
-                        segment_check = "((Commodity_Identifier LIKE 'OPT%' AND Commodity_tickerSeries LIKE  '" + listItem.Value + "%')";
+                        instrumentFilter = "((Commodity_Identifier LIKE 'OPT%' AND Commodity_tickerSeries LIKE  '" + listItem.Value + "%')";
                     }
                     else
                     {
-                        segment_check += " or (Commodity_Identifier LIKE 'OPT%' AND Commodity_tickerSeries LIKE  '" + listItem.Value + "%')";
+                        instrumentFilter += " or (Commodity_Identifier LIKE 'OPT%' AND Commodity_tickerSeries LIKE  '" + listItem.Value + "%')";
                     }
                 }
                 else
@@ -404,10 +404,10 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         }
         // When no FUT, C or P item is checked, the filter stays null. No query is run, and the
         // selection message is shown instead.
-        if (segment_check != null)
+        if (instrumentFilter != null)
         {
             // This closes the parenthesis opened by the first fragment.
-            segment_check += " )";
+            instrumentFilter += " )";
             using (SqlConnection Derivative_con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
             {
                 SqlCommand Derivative_cmd = new SqlCommand();
@@ -465,7 +465,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 Derivative_cmd.Parameters.AddWithValue("@BranchHierchy", Session["userbranchHierarchy"].ToString().Trim());
                 Derivative_cmd.Parameters.AddWithValue("@mtmcalbasis", ddlmtmcalbasis.SelectedItem.Value.ToString().Trim());
                 Derivative_cmd.Parameters.AddWithValue("@rpttype", ddlrpttype.SelectedItem.Value.ToString().Trim());
-                Derivative_cmd.Parameters.AddWithValue("@instrutype", segment_check);
+                Derivative_cmd.Parameters.AddWithValue("@instrutype", instrumentFilter);
                 if (rbPrint.Checked)
                     Derivative_cmd.Parameters.AddWithValue("@PRINTCHK", "PRINT");
                 else Derivative_cmd.Parameters.AddWithValue("@PRINTCHK", "SHOW");
@@ -620,9 +620,9 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         // Quotes are doubled so the id stays a valid RowFilter string literal. The filter is set
         // on the table's DefaultView, which other code reading that view will also see.
         tmpview.RowFilter = "GRPID='" + cmbgroup.SelectedItem.Value.Replace("'", "''") + "'";
-        DataTable ClintDtbl = new DataTable();
-        ClintDtbl = tmpview.ToTable();
-        DataView dview = new DataView(ClintDtbl);
+        DataTable dtgroup = new DataTable();
+        dtgroup = tmpview.ToTable();
+        DataView dview = new DataView(dtgroup);
         // Takes distinct clients within the chosen group, in first-seen order. CurrentPage indexes
         // this order.
         Distinctclient = dview.ToTable(true, new string[2] { "CUSTOMERID", "CLIENTNAME" });
@@ -647,9 +647,9 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         DataView tmpview = new DataView();
         tmpview = ds.Tables[0].DefaultView;
         tmpview.RowFilter = "MASTERPRODUCTID='" + cmbgroup.SelectedItem.Value.Replace("'", "''") + "'";
-        DataTable ClintDtbl = new DataTable();
-        ClintDtbl = tmpview.ToTable();
-        DataView dview = new DataView(ClintDtbl);
+        DataTable dtMasterProd = new DataTable();
+        dtMasterProd = tmpview.ToTable();
+        DataView dview = new DataView(dtMasterProd);
         // Takes distinct contracts within the chosen asset. These are kept under the same
         // "clients" key and paged the same way as clients.
         Distinctclient = dview.ToTable(true, new string[2] { "PRODUCTID", "SCRIPNAME" });
@@ -679,7 +679,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         }
         if (ddlrptview.SelectedItem.Value.ToString().Trim() == "0")
         {
-            htmltable_rpttypecleintwise_detail();
+            htmltable_rpttypeclientwise_detail();
         }
         else
         {
@@ -862,7 +862,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
     /// <summary>
     /// The client chosen in cmbclient, as export_rpttypeclientwise_detail writes one client.
     /// </summary>
-    private void htmltable_rpttypecleintwise_detail()
+    private void htmltable_rpttypeclientwise_detail()
     {
         bool bf = (ddldate.SelectedItem.Value.ToString() == "1") && !(ChkBFQty.Checked);
         DataTable table = new DataTable();
