@@ -97,17 +97,15 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             }
             dt.Rows.Add(dr1);
 
-            DataView dview = new DataView();
             // DefaultView is the table's shared view. Each RowFilter assignment replaces the one
             // before, and ToTable copies the matching rows out.
-            dview = ds.Tables[0].DefaultView;
+            DataView dview = ds.Tables[0].DefaultView;
             dview.RowFilter = "GRPID='" + cmbgroup.Items[j].Value + "'";
-            DataTable secTable = new DataTable();
-            secTable = dview.ToTable();
+            DataTable secTable = dview.ToTable();
             DataView view3 = new DataView(secTable);
             // Distinct (CUSTOMERID, CLIENTNAME) pairs within this group become the client list
             // that cmbclient is rebound to.
-            Distinctclient = view3.ToTable(true, "CUSTOMERID".Trim(), "CLIENTNAME".Trim());
+            Distinctclient = view3.ToTable(true, "CUSTOMERID", "CLIENTNAME");
             cmbclient.Items.Clear();
             if (Distinctclient.Rows.Count > 0)
             {
@@ -142,13 +140,11 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 }
                 dt.Rows.Add(drclient);
 
-                DataView dview1 = new DataView();
-                dview1 = ds.Tables[0].DefaultView;
+                DataView dview1 = ds.Tables[0].DefaultView;
                 // This filter replaces the group filter set earlier, so the rows here are selected
                 // by customer alone.
                 dview1.RowFilter = "CUSTOMERID='" + cmbclient.Items[i].Value + "'";
-                DataTable secTable1 = new DataTable();
-                secTable1 = dview1.ToTable();
+                DataTable secTable1 = dview1.ToTable();
                 // Reset for each client, so the first row of a client never triggers an asset row.
                 masterasset = null;
                 // An asset row is written only when MASTERPRODUCTID changes, using row k - 1, the

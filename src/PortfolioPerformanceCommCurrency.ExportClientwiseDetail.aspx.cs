@@ -113,14 +113,12 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             dr1["Instr. Type"] = "Test";
             Finaltable.Rows.Add(dr1);
 
-            DataView dvgroup = new DataView();
             // DefaultView is shared by every reader of ds.Tables[0]. Setting RowFilter here
             // replaces any earlier filter. ToTable snapshots the filtered rows before the client
             // loop sets a new filter on the same view.
-            dvgroup = ds.Tables[0].DefaultView;
+            DataView dvgroup = ds.Tables[0].DefaultView;
             dvgroup.RowFilter = "GRPID='" + cmbgroup.Items[j].Value + "'";
-            DataTable dtgroup = new DataTable();
-            dtgroup = dvgroup.ToTable();
+            DataTable dtgroup = dvgroup.ToTable();
 
             DataView dv2 = new DataView(dtgroup);
             // The distinct pairs of CUSTOMERID and CLIENTNAME give one entry per client in this
@@ -142,15 +140,13 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 dr["Asset"] = "Client Name:" + cmbclient.Items[i].Text.ToString().Trim();
                 dr["Instr. Type"] = "Test";
                 Finaltable.Rows.Add(dr);
-                DataView dv = new DataView();
                 // This reuses the same DefaultView as the group filter and overwrites its
                 // RowFilter. dtgroup is unaffected because it was already copied out with ToTable.
-                dv = ds.Tables[0].DefaultView;
+                DataView dv = ds.Tables[0].DefaultView;
                 // This filters the whole table by client, not the group subset. A client's rows
                 // are therefore gathered from every group the client appears in.
                 dv.RowFilter = "CUSTOMERID='" + cmbclient.Items[i].Value + "'";
-                DataTable dt = new DataTable();
-                dt = dv.ToTable();
+                DataTable dt = dv.ToTable();
                 // Reset for each client so that a client's first row always shows its ticker and
                 // never triggers an asset total for the previous client's last asset.
                 masterasset = null;

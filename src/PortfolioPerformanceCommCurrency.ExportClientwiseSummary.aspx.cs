@@ -107,16 +107,14 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             DataRow dr = reportExport.NewRow();
             // The heading row carries only the group label and the UCC value. Its amount columns
             // stay empty.
-            dr["Client Name"] = ddlGroup.SelectedItem.Text.ToString().Trim() + " Name:" + cmbgroup.Items[i].Text.ToString().Trim().ToString();
+            dr["Client Name"] = ddlGroup.SelectedItem.Text.ToString().Trim() + " Name:" + cmbgroup.Items[i].Text.ToString().Trim();
             dr["UCC"] = "Test";
             reportExport.Rows.Add(dr);
 
-            var view = new DataView();
-            view = ds.Tables[0].DefaultView;
+            var view = ds.Tables[0].DefaultView;
             // GRPID is compared as a quoted string against the combo item's value.
             view.RowFilter = "GRPID='" + cmbgroup.Items[i].Value + "'";
-            DataTable dtgroup = new DataTable();
-            dtgroup = view.ToTable();
+            DataTable dtgroup = view.ToTable();
 
             for (j = 0; j < dtgroup.Rows.Count; j++)
             {
@@ -380,7 +378,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         }
         else
         {
-            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString()) + ""; ;
+            reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report Period " + oconverter.ArrangeDate2(dtfrom.Value.ToString()) + " - " + oconverter.ArrangeDate2(dtto.Value.ToString());
           
         }
         row2[0] ="Portfolio Performance Report:" + reportTitle;

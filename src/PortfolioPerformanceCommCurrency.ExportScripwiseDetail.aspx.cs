@@ -107,14 +107,12 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
             workR[1] = "Test";
             dt_Create.Rows.Add(workR);
 
-            DataView dtvMasterProd = new DataView();
             // DefaultView is shared by the whole table. Setting RowFilter here changes the view
             // that the scrip loop filters again below. ToTable takes a snapshot, so dtMasterProd
             // is not changed by the later filter.
-            dtvMasterProd = ds.Tables[0].DefaultView;
+            DataView dtvMasterProd = ds.Tables[0].DefaultView;
             dtvMasterProd.RowFilter = "MASTERPRODUCTID='" + cmbgroup.Items[i].Value + "'";
-            DataTable dtMasterProd = new DataTable();
-            dtMasterProd = dtvMasterProd.ToTable();
+            DataTable dtMasterProd = dtvMasterProd.ToTable();
             DataView dvMasterProdDistAllClient = new DataView(dtMasterProd);
             // Distinct PRODUCTID and SCRIPNAME pairs. If one PRODUCTID appears with two
             // SCRIPNAMEs, it gives two list items, and each of them lists every row of that
@@ -142,11 +140,9 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                 workR1[1] = "Test";
                 dt_Create.Rows.Add(workR1);
 
-                DataView dtvclient = new DataView();
-                dtvclient = ds.Tables[0].DefaultView;
+                DataView dtvclient = ds.Tables[0].DefaultView;
                 dtvclient.RowFilter = "PRODUCTID='" + cmbclient.Items[j].Value + "'";
-                DataTable dtScrip = new DataTable();
-                dtScrip = dtvclient.ToTable();
+                DataTable dtScrip = dtvclient.ToTable();
 
                 // k is declared outside the loop so that it equals the row count afterwards. The
                 // scrip total below reads row k - 1, the last client row. A scrip taken from the
@@ -514,14 +510,14 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         // reportTitle stays null unless ddlGroup is "1". A null string concatenates as empty, so
         // the heading then runs straight from " Wise " into "Report For" or "Report Period".
         string reportTitle = null;
-        if (Convert.ToString(ddlGroup.SelectedItem.Value) == "1")
+        if (ddlGroup.SelectedItem.Value == "1")
         {
             reportTitle = "[" + ddlgrouptype.SelectedItem.Text.ToString().Trim() + "] ";
         }
 
         // ddldate "0" selects a single date from dtfor; any other value selects the dtfrom to dtto
         // range. The B/F column appears only for "1".
-        if (Convert.ToString(ddldate.SelectedItem.Value) == "0")
+        if (ddldate.SelectedItem.Value == "0")
         {
             reportTitle = ddlGroup.SelectedItem.Text.ToString().Trim() + " Wise " + reportTitle + "Report For " + oconverter.ArrangeDate2(dtfor.Value.ToString());
         }

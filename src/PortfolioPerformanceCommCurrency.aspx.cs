@@ -89,10 +89,6 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
     #region onclick event for the Page
     void ICallbackEventHandler.RaiseCallbackEvent(String eventArgument)
     {
-        string valueToCheck = eventArgument.ToString();
-
-
-        String s = valueToCheck;
         string[] CallParameters, var_Parameters;
 
         string finalvariable;
@@ -101,7 +97,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         // The callback argument has the form "kind~item,item,..." and each item is "id;text". It
         // must contain a '~', or reading index 1 throws. For example, "Product~12;Gold,15;Silver"
         // gives finalvariable "12,15".
-        CallParameters = s.Split('~');
+        CallParameters = eventArgument.Split('~');
         var_Parameters = CallParameters[1].Split(',');
 
         finalvariable = "";
@@ -208,16 +204,15 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
         dtfrom.EditFormatString = oconverter.GetDateFormat("Date");
         dtExpiry.EditFormatString = oconverter.GetDateFormat("Date");
         dtto.EditFormatString = oconverter.GetDateFormat("Date");
-        DataTable tmpdt = new DataTable();
         // Reads the two latest distinct equity_effectuntil dates in the current year whose month
         // is not after the current month.
-        tmpdt = oDBEngine.GetDataTable("master_equity", " DISTINCT top 2 equity_effectuntil", "  month(equity_effectuntil)<=month(getdate()) and year(equity_effectuntil)=year(getdate())", " equity_effectuntil desc");
+        DataTable tmpdt = oDBEngine.GetDataTable("master_equity", " DISTINCT top 2 equity_effectuntil", "  month(equity_effectuntil)<=month(getdate()) and year(equity_effectuntil)=year(getdate())", " equity_effectuntil desc");
         if (tmpdt.Rows.Count == 2)
         {
             // Rebuilding from year, month and day drops the time part. The range then starts the
             // day after the older date and ends on the newer one. For example, if the latest dates
             // are the 14th and the 28th, the range is the 15th to the 28th.
-            dtfrom.Value = Convert.ToDateTime(new DateTime(Convert.ToDateTime(tmpdt.Rows[1][0].ToString()).Year, Convert.ToDateTime(tmpdt.Rows[1][0].ToString()).Month, Convert.ToDateTime(tmpdt.Rows[1][0].ToString()).Day).AddDays((double)1).ToString());
+            dtfrom.Value = Convert.ToDateTime(new DateTime(Convert.ToDateTime(tmpdt.Rows[1][0].ToString()).Year, Convert.ToDateTime(tmpdt.Rows[1][0].ToString()).Month, Convert.ToDateTime(tmpdt.Rows[1][0].ToString()).Day).AddDays(1).ToString());
             dtto.Value = Convert.ToDateTime(tmpdt.Rows[0][0].ToString()); 
         }
         else
@@ -248,7 +243,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
     }
     private void fn_segment()
     {
-        DataTable dt = new DataTable();
+        DataTable dt;
         string companyId = Session["LastCompany"].ToString().Trim().Replace("'", "''");
         // Segments 3, 6, 8 and 13 read the company's CDX exchange ids, and all other segments read
         // COMM. Each id is appended to ViewState["segment"]. For example, user segment 5 with ids
@@ -512,7 +507,7 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
                     Derivative_cmd.Parameters.AddWithValue("@ChkMarketValue", "CHK");
                 else Derivative_cmd.Parameters.AddWithValue("@ChkMarketValue", "UNCHK");
                 Derivative_cmd.Parameters.AddWithValue("@rptview", ddlrptview.SelectedItem.Value.ToString().Trim());
-                Derivative_cmd.Parameters.AddWithValue("@AcrossExchange", Islcm.ToString().Trim());
+                Derivative_cmd.Parameters.AddWithValue("@AcrossExchange", Islcm);
                 if (ChkConsolidatedExchange.Checked)
                     Derivative_cmd.Parameters.AddWithValue("@ConsolidateExchSegment", "CHK");
                 else Derivative_cmd.Parameters.AddWithValue("@ConsolidateExchSegment", "UNCHK");
@@ -615,13 +610,11 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
     private void ddlbandforClient()
     {
         ds =(DataSet)ViewState["dataset"];
-        DataView tmpview = new DataView();
-        tmpview = ds.Tables[0].DefaultView;
+        DataView tmpview = ds.Tables[0].DefaultView;
         // Quotes are doubled so the id stays a valid RowFilter string literal. The filter is set
         // on the table's DefaultView, which other code reading that view will also see.
         tmpview.RowFilter = "GRPID='" + cmbgroup.SelectedItem.Value.Replace("'", "''") + "'";
-        DataTable dtgroup = new DataTable();
-        dtgroup = tmpview.ToTable();
+        DataTable dtgroup = tmpview.ToTable();
         DataView dview = new DataView(dtgroup);
         // Takes distinct clients within the chosen group, in first-seen order. CurrentPage indexes
         // this order.
@@ -644,11 +637,9 @@ public partial class Reports_PortfolioPerformanceCommCurrency : System.Web.UI.Pa
     private void ddlbandforScrip()
     {
         ds =(DataSet)ViewState["dataset"];
-        DataView tmpview = new DataView();
-        tmpview = ds.Tables[0].DefaultView;
+        DataView tmpview = ds.Tables[0].DefaultView;
         tmpview.RowFilter = "MASTERPRODUCTID='" + cmbgroup.SelectedItem.Value.Replace("'", "''") + "'";
-        DataTable dtMasterProd = new DataTable();
-        dtMasterProd = tmpview.ToTable();
+        DataTable dtMasterProd = tmpview.ToTable();
         DataView dview = new DataView(dtMasterProd);
         // Takes distinct contracts within the chosen asset. These are kept under the same
         // "clients" key and paged the same way as clients.
